@@ -1,0 +1,11 @@
+using System;
+/// <summary>
+/// Values run zero to three; default(BuildMode) is Development.
+/// </summary>
+public enum BuildMode
+{
+    Development,
+    Testing,
+    Release,
+    Console
+}

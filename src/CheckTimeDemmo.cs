@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class CheckTimeDemmo : MonoBehaviour
+{
+
+	void Start()
+	{
+		Settings.GetServerTimeNow();
+	}
+
+	void Update()
+	{
+
+	}
+
+}

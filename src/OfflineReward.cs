@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class OfflineReward : MonoBehaviour {
+    public void FetchOfflineCoins()
+    {
+        int checker = PlayerPrefs.GetInt("OfflineMB");
+
+        print("Get rewards");
+    }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class OkButtonHandler : MonoBehaviour {
+    [SerializeField] protected SoundsHook soundPlayer;
+
+	// Use this for initialization
+	void Start () {
+        soundPlayer.SFXMysteryBox();
+
+        GoogleAnalyticsHook.SendScene(Scene.MysteryBox);
+    }
+	
+    public void OnOkButtonClick() {
+
+        soundPlayer.SFXClickSound();
+
+        Application.LoadLevel("LobbyScene");
+    }
+}

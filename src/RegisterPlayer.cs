@@ -1,0 +1,160 @@
+using System.Collections.Generic;
+using UnityEngine;
+using ExitGames.Client.Photon;
+
+/// <summary>
+/// Step that records the local player in the room custom properties. A client that is not the
+/// master first registers through the backend.
+/// </summary>
+public class RegisterPlayer : MatchmakingCondition {
+
+    #region MatchmakingCondition
+
+    /// <summary>
+    /// The is complete.
+    /// </summary>
+    public override bool IsComplete {
+        get {
+            return isRegistered;
+        }
+    }
+
+    /// <summary>
+    /// The loading text.
+    /// </summary>
+    public override string LoadingText {
+        get {
+            return loadingText;
+        }
+    }
+
+    /// <summary>
+    /// Execute the condition.
+    /// </summary>
+    public override void Execute() {
+        loadingText = "Waiting for players";
+        
+        // Only a client that is not the master calls the "addPlayer" cloud script, and only under
+        // a timeout. The master client writes straight to the room properties.
+        if (OnlineCore.instance.multiplayer.photonClient.CurrentRoom.MasterClientId != OnlineCore.instance.multiplayer.photonClient.LocalPlayer.ID) {
+            RequestTimeout.OnRequestTimedOut -= OnTimedOut;
+            RequestTimeout.OnRequestTimedOut += OnTimedOut;
+            RequestTimeout.Instance.SetTime(RequestTimeout.DEFAULT_TIME);
+            AddDBPlayer();
+        }
+        else {
+            AddPlayerPhoton();
+        }
+    }
+
+	/// <summary>
+	/// Complete the condition.
+	/// </summary>
+	public override void OnComplete() {
+	}
+
+	void Start() {
+	}
+
+	void Update() {
+
+	}
+
+	void OnEnable() {
+
+    }
+
+    void OnDisable() {
+
+    }
+
+    void OnDestroy() {
+    }
+
+	public override void Stop() {
+	}
+    
+	void OnPropertiesChange(Hashtable properties) {
+	}
+
+	public void OnSecondsChanged(int seconds) {
+	}
+
+	public void OnTimeOut() {
+    }
+
+
+    /// <summary>
+    /// Sends the cached battle id and the user id as an anonymous object. On failure
+    /// OnAddedPlayerFailed calls this again while the timeout stays armed.
+    /// </summary>
+    public void AddDBPlayer() {
+        string battleId = OnlineCore.instance.matchmakerCore.battleIdCached;
+        string playerId = OnlineCore.instance.UserID;
+
+        object args = new { battleId, playerId };
+        OnlineCore.instance.backend.RunCloudScript("addPlayer", OnAddedPlayerSuccess, OnAddedPlayerFailed, args);
+    }
+
+    void AddPlayerPhoton() {
+        List<PlayerData> players = OnlineCore.instance.networkingCore.SyncPlayers;
+        int count = OnlineCore.instance.networkingCore.SyncPlayerIndex(OnlineCore.instance.UserID);
+
+        // SyncPlayerIndex gives -1 when the user is not listed yet. Only then is an entry
+        // appended, so a repeat call adds no duplicate.
+        if(count == -1) {
+            // The new entry takes the next free index. With one player already synced, the key
+            // becomes "pd1".
+            count = players.Count;
+            Hashtable addPlayerHash = appendPlayerToHashtable(new Hashtable(),count, OnlineCore.instance.userPlayerData);
+            OnlineCore.instance.multiplayer.photonClient.OpSetCustomPropertiesOfRoom(addPlayerHash);
+        }
+
+        // isRegistered is set whether or not a property write happened.
+        isRegistered = true;
+    }
+
+    void OnAddedPlayerSuccess(PlayFab.ClientModels.RunCloudScriptResult result) {
+        Elnovex.GoodPopupManager.instance.HidePopup();
+
+        RequestTimeout.OnRequestTimedOut -= OnTimedOut;
+        RequestTimeout.Instance.Stop();
+        AddPlayerPhoton();
+    }
+
+    /// <summary>
+    /// Writes the player data as JSON under "pd" plus idx, and sets "ps" and "mc" to 0. Add throws
+    /// on an existing key, so the hash passed in must not hold these keys.
+    /// </summary>
+    protected internal Hashtable appendPlayerToHashtable(Hashtable hash, int idx, PlayerData data) {
+        string value = PlayFab.Serialization.JsonFx.JsonWriter.Serialize(data);
+        hash.Add("pd" + idx, value);
+        hash.Add("ps", 0);
+        hash.Add("mc", 0);
+        return hash;
+    }
+
+    void OnAddedPlayerFailed(PlayFab.PlayFabError error) {
+        AddDBPlayer();
+    }
+
+    
+    void OnTimedOut(){
+        RequestTimeout.OnRequestTimedOut -= OnTimedOut;
+        Elnovex.GoodPopupManager.instance.ShowErrorPopup("No Internet Connection. Verify data connection and try again.", "Ok", OnNoInternetCallback);
+    }
+    
+    void OnNoInternetCallback(int idx) {
+        RequestTimeout.OnRequestTimedOut -= OnTimedOut;
+        Application.LoadLevel(Settings.instance.mainMenuScene);
+    }
+
+    #endregion
+
+    #region Variables
+
+    private bool isRegistered = false;
+
+    #endregion
+
+}
