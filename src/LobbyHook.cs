@@ -17,6 +17,8 @@ public class LobbyHook : MultiplayerHook
         HowToPlay
     }
 
+    public enum OvertimeReferrer { NONE }
+
     public static MenuScreens currentMenuScreen;
 
     [SerializeField]

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class CategoryRandomizer : MonoBehaviour
+{
+	public void ShowIdleState()
+	{
+		gameObject.SetActive(true);
+	}
+
+	public void Hide()
+	{
+		gameObject.SetActive(false);
+	}
+}

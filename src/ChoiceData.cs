@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class ChoiceData : DataObj
+{
+	public string text;
+}

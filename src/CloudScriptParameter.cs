@@ -1,0 +1,12 @@
+using System;
+
+[Serializable]
+public class CloudScriptParameter<T>
+{
+	public T gi;
+
+	public CloudScriptParameter(T value)
+	{
+		gi = value;
+	}
+}

@@ -1,0 +1,5 @@
+public enum GameMode
+{
+	Classic,
+	Challenge = 2
+}

@@ -1,0 +1,5 @@
+public enum OpponentType
+{
+	Randm,
+	Friend
+}

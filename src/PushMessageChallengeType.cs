@@ -1,0 +1,5 @@
+public enum PushMessageChallengeType
+{
+	Invite,
+	Reject
+}

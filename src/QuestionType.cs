@@ -1,0 +1,7 @@
+public enum QuestionType
+{
+	Normal,
+	MultipleChoice,
+	JackAttack,
+	DisOrDat
+}

@@ -1,0 +1,7 @@
+public enum Scene
+{
+	Registration,
+	Verification,
+	SubscriptionPopup,
+	MysteryBox
+}
