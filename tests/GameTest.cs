@@ -1,0 +1,36 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts from a fresh engine and fresh servers, and plays the user's part through the host's commands.
+/// </summary>
+public abstract class GameTest
+{
+	protected GameTest()
+	{
+		UnityHost.Reset();
+		PlayFab.PlayFabServer.Reset();
+		ExitGames.Client.Photon.LoadBalancing.PhotonServer.Reset();
+		Facebook.FB.Reset();
+		Telco.TelcoServer.Reset();
+	}
+
+	protected static void Start(string scene)
+	{
+		Scenes.Start(scene);
+	}
+
+	protected static void Run(params string[] commands)
+	{
+		foreach (string command in commands)
+			Assert.True(Program.Run(command));
+	}
+
+	protected static bool Logged(string text)
+	{
+		return UnityHost.log.Any(l => l.Contains(text));
+	}
+}
