@@ -11,6 +11,11 @@ public abstract class GameTest
 {
 	protected GameTest()
 	{
+		Reset();
+	}
+
+	protected static void Reset()
+	{
 		UnityHost.Reset();
 		PlayFab.PlayFabServer.Reset();
 		ExitGames.Client.Photon.LoadBalancing.PhotonServer.Reset();
