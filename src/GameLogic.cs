@@ -1,9 +1,13 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using PathologicalGames;
 
 /// <summary>
-/// The match flow (questions, moves, turns, results) is not driven from here yet.
+/// The match flow: questions and answers, each move to the backend and the room, turns and results.
+/// The backend keeps the scores, turns and winner; its answers (OnSyncedMoveReceived) and the
+/// opponent's room data drive the next step.
 /// </summary>
 public class GameLogic : MonoBehaviour
 {
@@ -12,7 +16,26 @@ public class GameLogic : MonoBehaviour
 	// The display slot of the right answer.
 	public int answerIndex;
 
+	[SerializeField]
+	protected GameUi gameUi;
+
+	[SerializeField]
+	protected PowerupsLogic powerupsLogic;
+
+	[SerializeField]
+	protected SwipeHandler swipeHandler;
+
 	private int questionId;
+	private BattleData battle;
+	private GameMode mode;
+	private PlayerData opponent;
+	private bool isBot;
+	private string turn;
+	private int yourScore, theirScore, yourMoves, theirMoves, yourTime, theirTime;
+	private List<PlayerMove> moves = new List<PlayerMove>();
+	private QuestionContainer current;
+	private bool answered, correct, synced;
+	private int powerupsUsed;
 
 	public int Coins
 	{
@@ -20,13 +43,192 @@ public class GameLogic : MonoBehaviour
 		set { OnlineCore.instance.userPlayerData.coins = value; }
 	}
 
+	private string You
+	{
+		get { return OnlineCore.instance.UserID; }
+	}
+
+	void Start()
+	{
+		NetworkingCore networking = OnlineCore.instance.networkingCore;
+		if (OnlineCore.instance.currentBattleData == null || networking.RunStartGame(null, OnUpdateRoundData, null) == null)
+			return;
+		NetworkingCore.OnSyncedMoveReceived += OnSyncedMoveReceived;
+
+		battle = networking.GetCurrentBattleData();
+		mode = (GameMode)battle.gameMode;
+		opponent = battle.OpponentData;
+		// Bots (BotFactory's and the backend's) have no client: their moves come with ours.
+		isBot = opponent.playerId.StartsWith("bot-");
+		turn = battle.currentPlayerTurn;
+		yourScore = battle.playerScores[You];
+		yourMoves = battle.playerMovesCount[You];
+		theirScore = battle.playerScores[opponent.playerId];
+		theirMoves = battle.playerMovesCount[opponent.playerId];
+
+		gameUi.CreateChoicesButtons();
+		gameUi.UpdatePlayerNames(OnlineCore.instance.userPlayerData.DisplayName, opponent.DisplayName, true);
+		gameUi.UpdatePlayerPics(You, opponent.playerId, true);
+		gameUi.UpdateTotalScore(yourScore, theirScore);
+		StartCoroutine(mode == GameMode.Classic ? CoPlayClassic() : CoPlayChallenge());
+	}
+
+	void OnDestroy()
+	{
+		NetworkingCore.OnSyncedMoveReceived -= OnSyncedMoveReceived;
+		swipeHandler.UnsubscribeEvents();
+	}
+
+	/// <summary>
+	/// Classic: a question a turn, its category from the randomizer, until the backend ends the game
+	/// (an empty turn). The backend plays a bot's turn at once.
+	/// </summary>
+	IEnumerator CoPlayClassic()
+	{
+		int total = Settings.instance.GetInt("numrounds_classic");
+		while (turn != string.Empty)
+		{
+			if (turn != You)
+			{
+				gameUi.ShowWaiting(GameMode.Classic);
+				while (turn != You && turn != string.Empty)
+					yield return null;
+				continue;
+			}
+			gameUi.ShowCategoryPanel();
+			yield return new WaitForSeconds(2f);
+			List<string> categories = LocalDatabase.instance.multipleChoiceDataPool.GetCategories();
+			string category = categories[UnityEngine.Random.Range(0, categories.Count)];
+			yield return StartCoroutine(gameUi.ShowPromptPanel(category));
+			yield return StartCoroutine(CoAsk(LocalDatabase.instance.questionFactory.GenerateQuestion(category), yourMoves + 1, total));
+			synced = false;
+			OnlineCore.instance.networkingCore.ProcessMove(moves[moves.Count - 1], You);
+			while (!synced)
+				yield return null;
+		}
+		ShowResults();
+	}
+
+	/// <summary>
+	/// Challenge: the shared questions while the game timer runs, then every move at once (a bot's
+	/// too), then the waiting panel until the other side is done or the time is up.
+	/// </summary>
+	IEnumerator CoPlayChallenge()
+	{
+		gameUi.ShowChallengeBackground();
+		int total = battle.questions.Count;
+		for (int i = yourMoves; i < total && DateTime.Now < gameTimerEndTimestamp; i++)
+			yield return StartCoroutine(CoAsk(battle.questions[i], i + 1, total));
+
+		List<PlayerMove> botMoves = null;
+		if (isBot)
+		{
+			botMoves = new List<PlayerMove>();
+			for (int i = theirMoves; i < total; i++)
+				botMoves.Add(new PlayerMove { category = battle.questions[i].Data.category, correct = UnityEngine.Random.value < 0.5f, time = UnityEngine.Random.Range(2000, 8000) });
+		}
+		OnlineCore.instance.networkingCore.ProcessAllMoves(moves, You, botMoves);
+		gameUi.ShowWaitingBlitz(You, opponent.playerId, OnlineCore.instance.userPlayerData.DisplayName, opponent.DisplayName, yourScore, (gameTimerEndTimestamp - DateTime.Now).TotalMilliseconds);
+		while (!synced || theirMoves < total && DateTime.Now < gameTimerEndTimestamp)
+			yield return null;
+		ShowResults();
+	}
+
+	IEnumerator CoAsk(QuestionContainer question, int number, int total)
+	{
+		powerupsLogic.ResetUsage();
+		powerupsUsed = 0;
+		questionId = question.questionId;
+		answerIndex = question.Type == QuestionType.JackAttack ? question.Data.answerIndex : question.choiceSequence.IndexOf(question.Data.answerIndex);
+		gameUi.ShowGamePanel();
+		gameUi.UpdateQuestion(question);
+		gameUi.UpdateChoices(question);
+		gameUi.UpdateCurrentQuestionNum(number, total);
+		if (question.Type == QuestionType.DisOrDat)
+			swipeHandler.SubscribeEvents();
+		float askedAt = Time.time;
+		answered = false;
+		current = question;
+		while (!answered && (mode == GameMode.Classic || DateTime.Now < gameTimerEndTimestamp))
+			yield return null;
+		current = null;
+		swipeHandler.UnsubscribeEvents();
+		if (!answered)
+			yield break;
+		moves.Add(new PlayerMove { category = question.Data.category, difficulty = question.Data.difficulty, time = (long)((Time.time - askedAt) * 1000),
+			correct = correct, questionType = question.questionType, timestamp = Time.time, powerupUsed = powerupsUsed });
+		gameUi.UpdateTotalScore(yourScore, theirScore);
+		yield return new WaitForSeconds(1.5f);
+	}
+
+	/// <summary>
+	/// A tap answers, or a swipe on a ninja question; a wrong answer under an extra try leaves the
+	/// question open once more.
+	/// </summary>
 	public void OnChoiceButtonInteraction(int slot, string text, bool isTap)
 	{
+		if (current == null || answered || isTap == (current.Type == QuestionType.DisOrDat))
+			return;
 		ChoiceButton button = PoolManager.Pools["ChoicesPool"][slot].GetComponent<ChoiceButton>();
-		if (slot == answerIndex)
+		correct = slot == answerIndex;
+		if (correct)
+		{
 			button.ShowCorrectState();
+			yourScore++;
+		}
 		else
+		{
 			button.ShowWrongState();
+			if (powerupsLogic.IsExtraTryActivated)
+			{
+				powerupsLogic.IsExtraTryActivated = false;
+				return;
+			}
+		}
+		answered = true;
+		GoogleAnalyticsHook.SendQuestionAnsweredEvent(questionId, correct ? "Correct" : "Wrong");
+	}
+
+	/// <summary>
+	/// The backend's state after our moves: it goes on to the room for the opponent.
+	/// </summary>
+	void OnSyncedMoveReceived(MoveSyncData sync)
+	{
+		turn = sync.currentPlayerTurn;
+		yourScore = sync.playerScores[You];
+		yourMoves = sync.playerMovesCount[You];
+		yourTime = sync.playerMovesTime[You];
+		if (sync.playerScores.ContainsKey(opponent.playerId))
+		{
+			theirScore = sync.playerScores[opponent.playerId];
+			theirMoves = sync.playerMovesCount[opponent.playerId];
+			theirTime = sync.playerMovesTime[opponent.playerId];
+		}
+		synced = true;
+		OnlineCore.instance.networkingCore.SendRoundData(turn, sync.roundNumber, yourScore, yourMoves, yourTime);
+		gameUi.UpdateTotalScore(yourScore, theirScore);
+	}
+
+	/// <summary>
+	/// The opponent's own room data; a bot writes none.
+	/// </summary>
+	void OnUpdateRoundData(string currentPlayerTurn, int currentRound, Dictionary<string, int> playerScores, Dictionary<string, int> movesCount, Dictionary<string, int> movesTime)
+	{
+		if (isBot || !playerScores.ContainsKey(opponent.playerId))
+			return;
+		turn = currentPlayerTurn;
+		theirScore = playerScores[opponent.playerId];
+		theirMoves = movesCount[opponent.playerId];
+		theirTime = movesTime[opponent.playerId];
+		gameUi.UpdateTotalScore(yourScore, theirScore);
+	}
+
+	void ShowResults()
+	{
+		PlayerPrefs.SetInt("GamesPlayed", PlayerPrefs.GetInt("GamesPlayed") + 1);
+		gameUi.UpdatePlayerNames(OnlineCore.instance.userPlayerData.DisplayName, opponent.DisplayName, false);
+		gameUi.UpdatePlayerPics(You, opponent.playerId, false);
+		gameUi.ShowResultsPanel(mode, yourScore, theirScore, yourTime, theirTime, true);
 	}
 
 	public void ForfeitGame()
@@ -36,11 +238,13 @@ public class GameLogic : MonoBehaviour
 
 	public void SendHalfItEvent()
 	{
+		powerupsUsed++;
 		GoogleAnalyticsHook.SendQuestionPowerupEvent(questionId, "HalfIt");
 	}
 
 	public void SendExtraTryEvent()
 	{
+		powerupsUsed++;
 		GoogleAnalyticsHook.SendQuestionPowerupEvent(questionId, "ExtraTry");
 	}
 

@@ -60,8 +60,7 @@ public class Login : MonoBehaviour {
 	}
 	
 	public void SubmitRegData() {
-		// Checks the field's configured limit of 11, not the length of the text entered.
-		if (MINinputfield.characterLimit == 11 && MINinputfield != null) {
+		if (MINinputfield.value.Length == 11 && MINinputfield != null) {
 			print("OnRegistrationButton: " + MINinputfield);
 			
 			// Registration request type; codes stay empty until the verify step.
@@ -71,6 +70,8 @@ public class Login : MonoBehaviour {
 			jspCallParams.codes = string.Empty;
 			jspCallParams.deviceIdentifier = SystemInfo.deviceUniqueIdentifier;
 			
+			JsonHandler.Instance.receiver = this.gameObject;
+			curRegState = RegistrationState.REGISTER_MIN;
 			JsonHandler.Instance.CallJSP(jspCallParams);
 			
 			print(MINinputfield.value.ToString());	

@@ -34,7 +34,12 @@ public class MatchmakerCore : OnlineCoreElement
 
 	void Awake()
 	{
-
+        PhotonClient.OnOpCreateGame += new PhotonClient.OpCreateGameAction(OnCreateRoom);
+        PhotonClient.OnOpJoinGame += new PhotonClient.OpJoinGameAction(OnJoinRoom);
+        PhotonClient.OnOpError += new PhotonClient.OpErrorAction(OnOpError);
+        PhotonClient.OnOpJoinRandomGameFail += new PhotonClient.OpJoinRandomGameFailAction(OnJoinRandomGameFail);
+        PhotonClient.OnOpJoinGameFail += new PhotonClient.OpJoinGameFailAction(OnJoinGameFail);
+        PhotonClient.OnJoinEvent += new PhotonClient.JointEventAction(OnJoinEvent);
 	}
 
 	void OnDisable()
@@ -70,6 +75,7 @@ public class MatchmakerCore : OnlineCoreElement
 		isFlagChallengeOpponent = false;
         isFlagFindOpponent = false;
         isFlagCreateRoom = false;
+        isFlagJoinRoom = false;
         isFlagFetchBattleData = false;
 
         base.ResetAllFlags();
@@ -177,6 +183,9 @@ public class MatchmakerCore : OnlineCoreElement
                 yield return null;
             }
         }
+
+        // Either side puts its own player data in the next free "pd" slot, which SyncPlayerCount counts.
+        OnlineCore.instance.networkingCore.AddBot(OnlineCore.instance.userPlayerData);
 
         if (isFriendChallenge)
         {
@@ -597,6 +606,8 @@ public class MatchmakerCore : OnlineCoreElement
     float numberOfTriesRandom = 0;
 	void OnJoinRandomGameFail()
 	{
+        // The loading scenes' own join steps fail through this event too; only a running challenge sequence acts on it.
+        if (IsSafe) return;
         Debug.Log("OnJoinRandomGameFail: " + numberOfTriesRandom);
         if (numberOfTriesRandom <= 0)
         {

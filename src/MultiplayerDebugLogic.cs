@@ -19,6 +19,14 @@ public class MultiplayerDebugLogic : MonoBehaviour
 		PlayFabBackend.OnGetUserStatistics += OnGetUserStatistics;
 		PlayFabBackend.OnLogin += OnLogin;
 	}
+
+	void OnDestroy()
+	{
+		PlayFabBackend.OnRegister -= OnRegister;
+		PlayFabBackend.OnUpdateUserStatistics -= OnUpdateUserStatistics;
+		PlayFabBackend.OnGetUserStatistics -= OnGetUserStatistics;
+		PlayFabBackend.OnLogin -= OnLogin;
+	}
 	
 	void Start() 
 	{

@@ -611,7 +611,7 @@ public class NetworkingCore : OnlineCoreElement {
 
     public void OnProcessAllMovesSuccess(RunCloudScriptResult result)
     {
-        UnityEngine.Debug.Log(result.ResultsEncoded);
+        OnProcessMoveSuccess(result);
     }
 
     public void OnProccessAllMovesFailed(PlayFabError error)
@@ -728,6 +728,11 @@ public class NetworkingCore : OnlineCoreElement {
     void OnJoinRoom()
     {
         Debug.Log("[NetworkingCore]OnJoinRoom: ");
+    }
+
+    void OnLevelWasLoaded(int level)
+    {
+        isLevelLoaded = true;
     }
 
     public void LeaveRoom()

@@ -59,7 +59,7 @@ public class NewGame : MonoBehaviour {
     public void OnClickCancelFriendsMode() {
         LobbyHook.CurrentMenuScreen = LobbyHook.MenuScreens.NewGame;
         friendsPanel.alpha  = 0.0f; 
-        lobbyPanel.alpha    = 1.0f; 
+        newGamePanel.alpha  = 1.0f; 
     }
     public void OnClickFriendsMode() {
         LobbyHook.CurrentMenuScreen = LobbyHook.MenuScreens.Friends;

@@ -60,7 +60,7 @@ public class OfflineMysteryBox : MonoBehaviour {
     {
        GoodPopupManager.instance.HideLoadingPopup();
 
-       StartCoroutine(CoStartCoinReward(0.5f));
+       RewardOfflineCoins();
 
        mbCollider.SetActive(false);
 

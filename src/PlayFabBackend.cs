@@ -126,7 +126,8 @@ public class PlayFabBackend : MonoBehaviour
 
     /// <summary>
     /// Signs in by email; an unknown email is registered first (username from the address) and
-    /// OnRegister tells the caller to log in again.
+    /// OnRegister tells the caller to log in again. Signed in, it runs the lobby loader (settings,
+    /// player data, lobby) as the console's login sequence does in AuthenticationCore.
     /// </summary>
     public void LoginWithEmail(string email, string password)
     {
@@ -137,6 +138,7 @@ public class PlayFabBackend : MonoBehaviour
             if (OnLogin != null)
                 OnLogin();
             GetUserStatistics();
+            OnlineCore.instance.authenticationCore.RunLoaderLobby();
         }, Fail(error =>
         {
             if (error.Error == PlayFabErrorCode.AccountNotFound)

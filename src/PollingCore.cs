@@ -195,7 +195,7 @@ public class PollingCore : OnlineCoreElement
 	{
 		Debug.Log ("CallRunGetFriends");
 		OnFetchFriendsCallback = callback;
-		if (lastFriendsPollTime + friendsPollTime > Time.time) {
+		if (lastFriendsPollTime + friendsPollTime <= Time.time) {
 			lastFriendsPollTime = Time.time;
 			GetFriendsList ();
 		} else {

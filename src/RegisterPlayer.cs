@@ -15,7 +15,8 @@ public class RegisterPlayer : MatchmakingCondition {
     /// </summary>
     public override bool IsComplete {
         get {
-            return isRegistered;
+            // A room owner that has just created the game (CreatingGame) also waits for the second player's entry.
+            return isRegistered && (OnlineCore.instance.currentBattleData == null || OnlineCore.instance.networkingCore.SyncPlayerCount == 2);
         }
     }
 
@@ -57,7 +58,16 @@ public class RegisterPlayer : MatchmakingCondition {
 	}
 
 	void Update() {
-
+        // Only the random challenge's room owner adds a bot, once waitingtime_challenge_bot has passed.
+        if (!isRegistered || IsComplete || bot != null || Application.loadedLevelName != "LoadingScene(Challenge_Random)")
+            return;
+        waitingTime += Time.deltaTime;
+        if (waitingTime >= Settings.instance.GetInt("waitingtime_challenge_bot")) {
+            bot = BotFactory.CreateBot(OnlineCore.instance.userPlayerData.playerLevel, OnlineCore.instance.UserID);
+            OnlineCore.instance.multiplayer.photonClient.CurrentRoom.IsVisible = false;
+            OnlineCore.instance.networkingCore.AddBot(bot);
+            OnlineCore.instance.networkingCore.AddServerBot(OnlineCore.instance.matchmakerCore.battleIdCached, bot.playerId, bot.DisplayName);
+        }
 	}
 
 	void OnEnable() {
@@ -154,6 +164,8 @@ public class RegisterPlayer : MatchmakingCondition {
     #region Variables
 
     private bool isRegistered = false;
+    private float waitingTime;
+    private PlayerData bot;
 
     #endregion
 

@@ -127,7 +127,7 @@ public class Subscription : MonoBehaviour {
 
 		submitverifybtn.isEnabled = false;
 
-		if (MINinputfield.characterLimit == 11 && MINinputfield.value != string.Empty && MINinputfield.value.StartsWith("09"))
+		if (MINinputfield.value.Length == 11 && MINinputfield.value != string.Empty && MINinputfield.value.StartsWith("09"))
 		{
 			print("OnRegistrationButton: " + MINinputfield);
 			print(MINinputfield.value.ToString());

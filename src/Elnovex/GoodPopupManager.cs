@@ -299,9 +299,11 @@ namespace Elnovex{
 	}
 	
 	public void ButtonPressed(int buttonIndex){
+		GoodPopupInput input = currentPopup as GoodPopupInput;
 		// Hidden first so the callback may immediately open another popup without being refused.
 		HidePopup();
 		if(buttonCallbackMethod != null) buttonCallbackMethod(buttonIndex);
+		else if(inputCallbackMethod != null) inputCallbackMethod(input.input.value);
 	}
 	#endregion
 	

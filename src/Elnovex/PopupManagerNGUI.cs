@@ -44,6 +44,7 @@ namespace Elnovex
 			base.Awake ();
 			// Computed once and used by OpenPanel, ClosePanel and DeactivateAfterTransition.
 			openParamID = Animator.StringToHash ("open"); // preloads the int so we don't have to convert every frame
+			contextPopupAnchor = contextButtonParent.transform;
 		}
 
 		#region public
@@ -192,6 +193,10 @@ namespace Elnovex
 		protected void AddContextButton (int buttonIndex, Sprite buttonSprite)
 		{
 			GameObject btnGO = Instantiate(contextButtonPrefab);
+			btnGO.GetComponent<UISprite>().spriteName = buttonSprite.name;
+			EventDelegate onClick = new EventDelegate(this, "ContextButtonPressed");
+			onClick.parameters[0].value = buttonIndex;
+			EventDelegate.Set(btnGO.GetComponent<UIButton>().onClick, onClick);
 
 			contextButtonParent.AddChild(btnGO.transform);
 		}
