@@ -209,6 +209,7 @@ public class AuthenticationCore : OnlineCoreElement
             yield return null;
         }
 
+        Application.LoadLevel(Settings.instance.loadingScene);
         EndSafeSequence();
         RunLoaderLobby();
     }
@@ -217,8 +218,8 @@ public class AuthenticationCore : OnlineCoreElement
     {
         string accessToken = param.GetType().GetProperty("at").GetValue(param, null).ToString();
 
-        // Unlike the other login paths, Facebook login neither loads a scene nor runs the lobby
-        // loader; it only raises OnLoginSequenceSucess.
+        // Unlike the other login paths, Facebook login does not run the lobby loader; it loads the
+        // loading scene and raises OnLoginSequenceSucess.
         RequestTimeout.Instance.SetTime(RequestTimeout.DEFAULT_TIME);
         LoginWithFacebook(accessToken);
 
@@ -228,6 +229,7 @@ public class AuthenticationCore : OnlineCoreElement
         }
 
         RequestTimeout.Instance.Stop();
+        Application.LoadLevel(Settings.instance.loadingScene);
         EndSafeSequence();
 
         if (OnLoginSequenceSucess != null)

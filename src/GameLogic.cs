@@ -198,12 +198,9 @@ public class GameLogic : MonoBehaviour
 		yourScore = sync.playerScores[You];
 		yourMoves = sync.playerMovesCount[You];
 		yourTime = sync.playerMovesTime[You];
-		if (sync.playerScores.ContainsKey(opponent.playerId))
-		{
-			theirScore = sync.playerScores[opponent.playerId];
-			theirMoves = sync.playerMovesCount[opponent.playerId];
-			theirTime = sync.playerMovesTime[opponent.playerId];
-		}
+		theirScore = sync.playerScores[opponent.playerId];
+		theirMoves = sync.playerMovesCount[opponent.playerId];
+		theirTime = sync.playerMovesTime[opponent.playerId];
 		synced = true;
 		OnlineCore.instance.networkingCore.SendRoundData(turn, sync.roundNumber, yourScore, yourMoves, yourTime);
 		gameUi.UpdateTotalScore(yourScore, theirScore);

@@ -63,6 +63,7 @@ public class InvitesListener : MonoBehaviour {
 		}
 		if(responseIndex == 0){
 			Debug.Log("challengeRejected");
+			OnlineCore.instance.messagingCore.RunFetchInvitesOnDecline();
 		}
 	}
 

@@ -103,6 +103,7 @@ public class JoinOrCreateRandomRoom : MatchmakingCondition {
 		PhotonClient.OnOpJoinGame -= OnJoinRoomSuccess;
 		PhotonClient.OnOpError -= OnCreateRoomFailed;
 		PhotonClient.OnOpJoinRandomGameFail -= OnJoinRoomFailed;
+		RequestTimeout.OnRequestTimedOut -= OnTimedOut;
 	}
 	
 	void OnJoinRoomFailed() //error callback

@@ -264,6 +264,11 @@ public class MatchmakerCore : OnlineCoreElement
         }
 
 
+        // The match reads the game id, the battle data and its timer, built here from the room, as the loading scenes leave them.
+        battleIdCached = OnlineCore.instance.multiplayer.photonClient.CurrentRoom.Name;
+        OnlineCore.instance.currentBattleData = OnlineCore.instance.networkingCore.GetBattleDataFromRoom();
+        GameLogic.gameTimerEndTimestamp = System.DateTime.Now.AddMilliseconds(OnlineCore.instance.currentBattleData.timeRemaining);
+
         // The game scene loads only after the room is full and the round data is present;
         // EndSafeSequence runs only once the transition coroutine completes.
         yield return StartCoroutine(CoTransition(Settings.instance.mainMenuScene, Settings.instance.coreGameScene));
@@ -560,7 +565,7 @@ public class MatchmakerCore : OnlineCoreElement
 		Dictionary<string, string> res = JsonReader.Deserialize<Dictionary<string, string>>(resultsEncoded);
 		// The lookups throw a KeyNotFoundException if the response has no "gameId" or
 		// "updatedServerTime", and then the create flag is never set.
-		selectedGameId = res["gameId"];
+		selectedGameId = battleIdCached = res["gameId"];
 		updatedServerTime = res["updatedServerTime"];		
 		isFlagCreateGame = true;
 	}
@@ -606,7 +611,7 @@ public class MatchmakerCore : OnlineCoreElement
     float numberOfTriesRandom = 0;
 	void OnJoinRandomGameFail()
 	{
-        // The loading scenes' own join steps fail through this event too; only a running challenge sequence acts on it.
+        // The loading scenes' own join steps fail through this event too; only a running sequence acts on it.
         if (IsSafe) return;
         Debug.Log("OnJoinRandomGameFail: " + numberOfTriesRandom);
         if (numberOfTriesRandom <= 0)
@@ -637,6 +642,7 @@ public class MatchmakerCore : OnlineCoreElement
 
     void OnJoinGameFail()
     {
+        if (IsSafe) return;
         OnlineCore.instance.popupCore.ShowGameExpiredPopup();
     }
 

@@ -15,6 +15,7 @@ public class MatchmakingAndroidHome : MonoBehaviour {
 	}
 	
 	void OnDisconnectedCallback(int idx){
+		RequestTimeout.Instance.Stop();
 		Application.LoadLevel(Settings.instance.mainMenuScene);
 	}
 }

@@ -183,9 +183,9 @@ public class MessagingCore : OnlineCoreElement
 
     void OnRejectedMessageReceived(string message)
     {
-        // Rejections only produce a popup while the join-invite loading scene is active; elsewhere
-        // they are dropped.
-        if (Application.loadedLevelName == "LoadingScene(JoinInvite)")
+        // Rejections only produce a popup while the challenger waits in the friend challenge's
+        // loading scene; elsewhere they are dropped.
+        if (Application.loadedLevelName == "LoadingScene(Challenge_Friend)")
         {
             GoodPopupManager.instance.ShowErrorPopup(message, "Ok", OnRejectedButtonPressed);
         }

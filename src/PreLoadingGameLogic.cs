@@ -45,6 +45,7 @@ public class PreLoadingGameLogic : MonoBehaviour
 		else
 		{
 			OnlineCore.instance.multiplayer.AbandonGame();
+			RequestTimeout.Instance.Stop();
 			Application.LoadLevel(Settings.instance.mainMenuScene);
 		}
 	}

@@ -44,6 +44,9 @@ public class PreLoadingLobbyLogic : MonoBehaviour
 	/// </summary>
 	public void Load()
 	{
+		// An answer that arrives after this scene was left (a match set up meanwhile) ends the chain.
+		if (this == null)
+			return;
 		if (!Settings.instance.IsInited)
 		{
 			loading.ChangeValue(0, 0.35f);
@@ -393,6 +396,7 @@ public class PreLoadingLobbyLogic : MonoBehaviour
 		RequestTimeout.OnRequestTimedOut -= OnLinkAccountTimedOut;
 		RequestTimeout.Instance.Stop();
 		
+		OnlineCore.instance.userPlayerData.facebookId = FacebookHolder.profile["id"];
 		Load();
 	}
 	

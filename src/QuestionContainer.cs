@@ -10,8 +10,7 @@ public class QuestionContainer : DataObj
     public List<int> choiceSequence;
 
     /// <summary>
-    /// Excluded from JSON, so questionType is not serialized under a short key like the others;
-    /// Type below always reports Normal regardless.
+    /// Excluded from JSON, so questionType is not serialized under a short key like the others.
     /// </summary>
     [JsonIgnore]
 	public int questionType;
@@ -27,7 +26,7 @@ public class QuestionContainer : DataObj
 
 	public QuestionType Type
 	{
-		get { return QuestionType.Normal; }
+		get { return questionType == 1 ? QuestionType.DisOrDat : questionType == 2 ? QuestionType.JackAttack : QuestionType.MultipleChoice; }
 	}
 
 	public QuestionData Data

@@ -52,7 +52,9 @@ public class ReJoinRoom : MatchmakingCondition {
         // The id is cached here because RegisterPlayer later reads battleIdCached as the battle id
         // it sends to the backend.
         OnlineCore.instance.matchmakerCore.battleIdCached = OnlineCore.instance.matchmakerCore.selectedGameId;
-        OnlineCore.instance.multiplayer.JoinOrCreateRoom(OnlineCore.instance.matchmakerCore.battleIdCached, 0, 2, null, new string[] { "gm" });
+        // A room made again holds the saved game's state (the lobby's list has it), as MatchmakerCore.JoinOrCreateRoom does.
+        BattleData saved = OnlineCore.instance.preLoadedBattleDataContainer.battles.Find(b => b.gameId == OnlineCore.instance.matchmakerCore.battleIdCached);
+        OnlineCore.instance.multiplayer.JoinOrCreateRoom(OnlineCore.instance.matchmakerCore.battleIdCached, 0, 2, saved.GetHashtable(), new string[] { "gm" });
     }
 
 	/// <summary>

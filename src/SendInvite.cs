@@ -97,10 +97,6 @@ public class SendInvite : MatchmakingCondition {
         OnlineCore.instance.messagingCore.RunSendPushChallengeInvite(
             OnlineCore.instance.matchmakerCore.selectedOpponent.playerId,
             OnlineCore.instance.multiplayer.photonClient.CurrentRoom.Name);
-        
-        // isLoaded turns true as soon as the request is issued, so IsComplete does not wait for
-        // OnSuccess. The timeout and failure handlers can still fire afterwards.
-        isLoaded = true;
     }
 
     void OnSuccess() {

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +18,8 @@ public abstract class GameTest
 	protected static void Reset()
 	{
 		UnityHost.Reset();
+		// A step an earlier test left waiting must not answer this test's timeout.
+		typeof(RequestTimeout).GetField("OnRequestTimedOut", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		PlayFab.PlayFabServer.Reset();
 		ExitGames.Client.Photon.LoadBalancing.PhotonServer.Reset();
 		Facebook.FB.Reset();

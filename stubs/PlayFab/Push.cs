@@ -19,7 +19,6 @@ namespace PlayFab
         public static void Reset()
         {
             registrationId = null;
-            listener = null;
         }
 
         public static bool isRegistered()
