@@ -3,7 +3,7 @@ using ExitGames.Client.Photon;
 using ExitGames.Client.Photon.LoadBalancing;
 
 /// <summary>
-/// Component with no members.
+/// The multiplayer core: serves the Photon client each frame and runs its room operations.
 /// </summary>
 public class MultiplayerService : MonoBehaviour {
 

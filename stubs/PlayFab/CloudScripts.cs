@@ -266,7 +266,8 @@ namespace PlayFab
             b.times[playerId] += (int)((long?)move["time"] ?? 0);
             if (correct)
                 b.scores[playerId]++;
-            p.coins = Math.Max(0, p.coins - 10 * ((int?)move["powerupUsed"] ?? 0));
+            if (((int?)move["powerupUsed"] ?? 0) != 0)
+                p.coins = Math.Max(0, p.coins - 10);
             string cat = ((string)move["category"] ?? "").ToLowerInvariant().Replace(' ', '_');
             Count(p, "total_answered", 1);
             Count(p, cat + "_total", 1);
