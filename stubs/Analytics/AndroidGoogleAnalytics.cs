@@ -16,7 +16,7 @@ public abstract class SA_Singleton<T> : MonoBehaviour where T : MonoBehaviour
 	}
 }
 
-public enum GPLogLevel { ERROR, WARNING, INFO, VERBOSE }
+public enum GPLogLevel { VERBOSE }
 
 public class AndroidGoogleAnalytics : SA_Singleton<AndroidGoogleAnalytics>
 {

@@ -5,9 +5,6 @@ using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement { Horizontal, Vertical }
-
-	public Arrangement arrangement;
 	public int maxPerLine;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
@@ -54,9 +51,7 @@ public class UIGrid : MonoBehaviour
 		{
 			int a = maxPerLine > 0 ? i % maxPerLine : i;
 			int b = maxPerLine > 0 ? i / maxPerLine : 0;
-			list[i].localPosition = arrangement == Arrangement.Horizontal
-				? new Vector3(cellWidth * a, -cellHeight * b, 0f)
-				: new Vector3(cellWidth * b, -cellHeight * a, 0f);
+			list[i].localPosition = new Vector3(cellWidth * a, -cellHeight * b, 0f);
 		}
 	}
 }

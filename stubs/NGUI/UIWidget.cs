@@ -35,10 +35,7 @@ public class UIPanel : MonoBehaviour
 
 public class UI2DSpriteAnimation : MonoBehaviour
 {
-	public bool isPlaying;
-
 	public void Play()
 	{
-		isPlaying = true;
 	}
 }

@@ -22,7 +22,6 @@ namespace PlayFab
 
     public class PlayFabError
     {
-        public int HttpCode = 400;
         public PlayFabErrorCode Error;
         public string ErrorMessage;
         public Dictionary<string, List<string>> ErrorDetails;
@@ -56,10 +55,10 @@ namespace PlayFab.ClientModels
     public class LoginWithEmailAddressRequest { public string Email, Password; }
     public class LoginWithAndroidDeviceIDRequest { public string AndroidDeviceId; public bool CreateAccount; }
     public class LoginWithFacebookRequest { public string AccessToken; public bool CreateAccount; }
-    public class LoginResult { public string PlayFabId, SessionTicket; public bool NewlyCreated; }
+    public class LoginResult { public string PlayFabId; public bool NewlyCreated; }
 
     public class RegisterPlayFabUserRequest { public string Username, Email, Password; }
-    public class RegisterPlayFabUserResult { public string PlayFabId, Username, SessionTicket; }
+    public class RegisterPlayFabUserResult { }
 
     public class LinkFacebookAccountRequest { public string AccessToken; public bool ForceLink; }
     public class LinkFacebookAccountResult { }
@@ -67,16 +66,11 @@ namespace PlayFab.ClientModels
     public class UnlinkFacebookAccountResult { }
 
     public class UpdateUserTitleDisplayNameRequest { public string DisplayName; }
-    public class UpdateUserTitleDisplayNameResult { public string DisplayName; }
+    public class UpdateUserTitleDisplayNameResult { }
 
     public class GetFriendsListRequest { public bool IncludeFacebookFriends; }
     public class GetFriendsListResult { public List<FriendInfo> Friends; }
-    public class UserFacebookInfo { public string FacebookId, FullName; }
-    public class FriendInfo
-    {
-        public string FriendPlayFabId, Username, TitleDisplayName;
-        public UserFacebookInfo FacebookInfo;
-    }
+    public class FriendInfo { public string FriendPlayFabId, Username, TitleDisplayName; }
 
     public class GetLeaderboardRequest { public string StatisticName; public int StartPosition, MaxResultsCount; }
     public class GetFriendLeaderboardRequest { public string StatisticName; public int StartPosition, MaxResultsCount; public bool IncludeFacebookFriends; }

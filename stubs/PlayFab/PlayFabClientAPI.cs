@@ -34,7 +34,7 @@ namespace PlayFab
         static LoginResult Session(string id, bool created)
         {
             SessionPlayerId = id;
-            return new LoginResult { PlayFabId = id, SessionTicket = id + "-session", NewlyCreated = created };
+            return new LoginResult { PlayFabId = id, NewlyCreated = created };
         }
 
         public static void LoginWithPlayFab(LoginWithPlayFabRequest request, Action<LoginResult> ok, Action<PlayFabError> fail)
@@ -73,7 +73,7 @@ namespace PlayFab
             {
                 string id = PlayFabServer.Register(request.Username, request.Email, request.Password);
                 Session(id, true);
-                return new RegisterPlayFabUserResult { PlayFabId = id, Username = request.Username, SessionTicket = id + "-session" };
+                return new RegisterPlayFabUserResult();
             }, ok, fail);
         }
 
@@ -89,11 +89,7 @@ namespace PlayFab
 
         public static void UpdateUserTitleDisplayName(UpdateUserTitleDisplayNameRequest request, Action<UpdateUserTitleDisplayNameResult> ok, Action<PlayFabError> fail)
         {
-            Call(true, () =>
-            {
-                PlayFabServer.SetDisplayName(SessionPlayerId, request.DisplayName);
-                return new UpdateUserTitleDisplayNameResult { DisplayName = request.DisplayName };
-            }, ok, fail);
+            Call(true, () => { PlayFabServer.SetDisplayName(SessionPlayerId, request.DisplayName); return new UpdateUserTitleDisplayNameResult(); }, ok, fail);
         }
 
         public static void GetFriendsList(GetFriendsListRequest request, Action<GetFriendsListResult> ok, Action<PlayFabError> fail)

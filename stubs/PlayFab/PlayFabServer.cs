@@ -195,8 +195,7 @@ namespace PlayFab
             {
                 FriendPlayFabId = f.id,
                 Username = f.username,
-                TitleDisplayName = f.displayName,
-                FacebookInfo = f.facebook == null ? null : new UserFacebookInfo { FacebookId = f.facebook, FullName = f.fullName }
+                TitleDisplayName = f.displayName
             }).ToList();
         }
 

@@ -11,10 +11,6 @@ namespace PathologicalGames
 
 	public class SpawnPoolsDict : Dictionary<string, SpawnPool>
 	{
-		public SpawnPool Create(string poolName)
-		{
-			return new GameObject(poolName).AddComponent<SpawnPool>();
-		}
 	}
 
 	public class SpawnPool : MonoBehaviour

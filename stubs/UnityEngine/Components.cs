@@ -27,7 +27,6 @@ namespace UnityEngine
     public class SpriteRenderer : Component
     {
         public Color color = Color.white;
-        public Sprite sprite;
     }
 
     public class Camera : Behaviour
@@ -128,10 +127,6 @@ namespace UnityEngine
         static HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         public string text = "", error;
         public bool isDone;
-
-        public WWW(string url) : this(url, null)
-        {
-        }
 
         public WWW(string url, WWWForm form)
         {

@@ -14,21 +14,6 @@ namespace UnityEngine
             this.y = y;
         }
 
-        public static Vector2 zero
-        {
-            get { return new Vector2(0, 0); }
-        }
-
-        public static implicit operator Vector3(Vector2 v)
-        {
-            return new Vector3(v.x, v.y, 0);
-        }
-
-        public static implicit operator Vector2(Vector3 v)
-        {
-            return new Vector2(v.x, v.y);
-        }
-
         public override string ToString()
         {
             return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ")";
@@ -64,11 +49,6 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b)
         {
             return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        }
-
-        public static Vector3 operator *(Vector3 a, float d)
-        {
-            return new Vector3(a.x * d, a.y * d, a.z * d);
         }
 
         public override string ToString()
@@ -120,11 +100,6 @@ namespace UnityEngine
         public static Color black
         {
             get { return new Color(0, 0, 0); }
-        }
-
-        public static Color clear
-        {
-            get { return new Color(0, 0, 0, 0); }
         }
     }
 
@@ -204,7 +179,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
         Escape = 27,
         A = 97,
         B = 98,
@@ -222,11 +196,6 @@ namespace UnityEngine
         {
             return UnityHost.down.Contains(key);
         }
-
-        public static bool GetKey(KeyCode key)
-        {
-            return UnityHost.down.Contains(key);
-        }
     }
 
     public static class Debug
@@ -234,11 +203,6 @@ namespace UnityEngine
         public static void Log(object message)
         {
             Write(message == null ? "Null" : message.ToString());
-        }
-
-        public static void LogWarning(object message)
-        {
-            Log(message);
         }
 
         public static void LogError(object message)

@@ -1,6 +1,5 @@
 // Stand-in for Unity's engine: GameObject hierarchy, Component, Behaviour, Transform.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,10 +8,6 @@ namespace UnityEngine
     {
         internal List<Component> parts = new List<Component>();
         internal bool self = true, keep;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name, params Type[] components)
         {
@@ -30,11 +25,6 @@ namespace UnityEngine
         public Transform transform
         {
             get { return (Transform)parts[0]; }
-        }
-
-        public GameObject gameObject
-        {
-            get { return this; }
         }
 
         public bool activeSelf
@@ -163,11 +153,6 @@ namespace UnityEngine
             return go.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return go.GetComponent(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return go.GetComponents<T>();
@@ -211,7 +196,7 @@ namespace UnityEngine
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform up;
         internal List<Transform> kids = new List<Transform>();
@@ -275,11 +260,6 @@ namespace UnityEngine
         public Transform Find(string n)
         {
             return kids.Find(k => k.name == n);
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return kids.ToArray().GetEnumerator();
         }
     }
 

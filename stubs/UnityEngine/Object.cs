@@ -67,15 +67,6 @@ namespace UnityEngine
             return (T)UnityHost.Clone(original);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            T clone = (T)UnityHost.Clone(original);
-            Transform t = clone is GameObject ? (clone as GameObject).transform : (clone as Component).transform;
-            t.position = position;
-            t.rotation = rotation;
-            return clone;
-        }
-
         public static T FindObjectOfType<T>() where T : Object
         {
             T[] all = FindObjectsOfType<T>();
