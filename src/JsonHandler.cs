@@ -16,7 +16,8 @@ public class JsonHandler : MonoBehaviour {
 
     public static JsonHandler Instance;
 
-    public string jspURL = "http://203.0.113.30/services/tropa/game/jsp";
+    // The carrier's server; the scene sets it.
+    public string jspURL;
 
     public GameObject receiver;
     public JSPCallParams jspCallParams = new JSPCallParams();
