@@ -97,9 +97,7 @@ public class CarrierTests : GameTest
 	public void MysteryBoxShowsThePlayFabRewardAndOkGoesToTheLobby()
 	{
 		string id = PlayFabServer.Register("alice", "alice@example.com", "secret1");
-		Start("AndroidLoginScene");
-		OnlineCore.instance.authenticationCore.RunLoginWithPlayFab("alice", "secret1");
-		Run("wait 5");
+		SignIn("alice", "secret1");
 		string screen = OpenBox();
 		PlayFabServer.Account a = PlayFabServer.Get(id);
 		Assert.True(a.coins > 100 || a.tickets > 3);
@@ -112,9 +110,7 @@ public class CarrierTests : GameTest
 	public void CoinAndTicketRewardsShowTheirOwnPanelAndLabel()
 	{
 		string id = PlayFabServer.Register("alice", "alice@example.com", "secret1");
-		Start("AndroidLoginScene");
-		OnlineCore.instance.authenticationCore.RunLoginWithPlayFab("alice", "secret1");
-		Run("wait 5");
+		SignIn("alice", "secret1");
 		HashSet<string> seen = new HashSet<string>();
 		for (int i = 0; i < 12 && seen.Count < 3; i++)
 		{

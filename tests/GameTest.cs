@@ -31,6 +31,15 @@ public abstract class GameTest
 		Scenes.Start(scene);
 	}
 
+	/// <summary>
+	/// Signs in with a password from the login scene and lets the loading run on to the lobby, as a player does.
+	/// </summary>
+	protected static void SignIn(string name, string password)
+	{
+		Start("AndroidLoginScene");
+		Run("call AuthenticationCore RunLoginWithPlayFab " + name + " " + password, "wait 5");
+	}
+
 	protected static void Run(params string[] commands)
 	{
 		foreach (string command in commands)

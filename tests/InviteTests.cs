@@ -16,9 +16,7 @@ public class InviteTests : GameTest
 		alice = PlayFabServer.Register("alice", "alice@example.com", "secret1");
 		bob = PlayFabServer.Register("bob", "bob@example.com", "secret2");
 		PlayFabServer.RegisterPush(bob, "bob-phone");
-		Start("AndroidLoginScene");
-		OnlineCore.instance.authenticationCore.RunLoginWithPlayFab("alice", "secret1");
-		Run("wait 5");
+		SignIn("alice", "secret1");
 	}
 
 	void Invite(string game)

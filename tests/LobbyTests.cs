@@ -32,11 +32,9 @@ public class LobbyTests : GameTest
 		PlayFabServer.SetStatistic(carol, "player_level", 5);
 	}
 
-	static void SignIn(string name, string password)
+	new static void SignIn(string name, string password)
 	{
-		Start("AndroidLoginScene");
-		OnlineCore.instance.authenticationCore.RunLoginWithPlayFab(name, password);
-		Run("wait 5");
+		GameTest.SignIn(name, password);
 		Assert.Equal("LobbyScene", Application.loadedLevelName);
 	}
 

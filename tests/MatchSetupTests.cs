@@ -19,9 +19,7 @@ public class MatchSetupTests : GameTest
 		bob = PlayFabServer.Register("bob", "bob@example.com", "secret1");
 		alice = PlayFabServer.Register("alice", "alice@example.com", "secret1");
 		PlayFabServer.AddFriend(alice, bob);
-		Start("AndroidLoginScene");
-		OnlineCore.instance.authenticationCore.RunLoginWithPlayFab("alice", "secret1");
-		Run("wait 5");
+		SignIn("alice", "secret1");
 		Assert.Equal("LobbyScene", Application.loadedLevelName);
 	}
 

@@ -15,9 +15,7 @@ public class MatchTests : GameTest
 	{
 		string you = PlayFabServer.Register("alice", "alice@example.com", "secret1");
 		PlayFabServer.Get(you).coins = coins;
-		Start("AndroidLoginScene");
-		OnlineCore.instance.authenticationCore.RunLoginWithPlayFab("alice", "secret1");
-		Run("wait 5");
+		SignIn("alice", "secret1");
 		return you;
 	}
 

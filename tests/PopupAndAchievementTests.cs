@@ -119,9 +119,8 @@ public class PopupAndAchievementTests : GameTest
 	static void UsePowerupsThenOpenTheLobby(int halfIt, int extraTry)
 	{
 		PlayFab.PlayFabServer.Register("alice", "alice@example.com", "secret1");
-		Start("AndroidLoginScene");
-		OnlineCore.instance.authenticationCore.RunLoginWithPlayFab("alice", "secret1");
-		Run("wait 5", "load GameScene", "wait 1");
+		SignIn("alice", "secret1");
+		Run("load GameScene", "wait 1");
 		for (int i = 0; i < halfIt; i++)
 			Run("call PowerupsLogic ActivateHalfItPowerup", "call PowerupsLogic ActivateHalfItPowerup", "call PowerupsLogic ResetUsage");
 		for (int i = 0; i < extraTry; i++)
