@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Subscribes to the multiplayer disconnect event while enabled. Its handlers have empty bodies.
+/// Subscribes to the multiplayer disconnect event while enabled; a disconnect shows the return-to-login popup.
 /// </summary>
 public class ConnectionListener : MonoBehaviour {
 
@@ -35,6 +35,7 @@ public class ConnectionListener : MonoBehaviour {
     }
 
     public void OnDisconnected() {
+        OnlineCore.instance.popupCore.ShowReturnToLoginPopup();
     }
 
 }

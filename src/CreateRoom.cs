@@ -40,6 +40,7 @@ public class CreateRoom : MatchmakingCondition
 	void OnNoInternetCallback (int idx)
 	{
 		RequestTimeout.OnRequestTimedOut -= OnTimedOut;
+		OnlineCore.instance.multiplayer.AbandonGame ();
 		Application.LoadLevel (Settings.instance.mainMenuScene);
 	}
 

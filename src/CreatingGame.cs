@@ -121,6 +121,7 @@ public class CreatingGame : MatchmakingCondition
 	void OnNoInternetCallback (int idx)
 	{
 		RequestTimeout.OnRequestTimedOut -= OnTimedOut;
+		OnlineCore.instance.multiplayer.AbandonGame ();
 		Application.LoadLevel (Settings.instance.mainMenuScene);
 	}
 }

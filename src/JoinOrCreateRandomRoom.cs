@@ -172,6 +172,7 @@ public class JoinOrCreateRandomRoom : MatchmakingCondition {
 	
 	void OnNoInternetCallback(int idx)
 	{
+		OnlineCore.instance.multiplayer.AbandonGame();
 		UnityEngine.Application.LoadLevel(Settings.instance.mainMenuScene);
 
 	}

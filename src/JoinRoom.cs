@@ -90,6 +90,7 @@ public class JoinRoom : MatchmakingCondition {
 	void OnNoInternetCallback(int idx)
 	{
 
+		OnlineCore.instance.multiplayer.AbandonGame();
 		UnityEngine.Application.LoadLevel(Settings.instance.mainMenuScene);
 		
 	}

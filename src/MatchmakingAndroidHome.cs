@@ -16,6 +16,7 @@ public class MatchmakingAndroidHome : MonoBehaviour {
 	
 	void OnDisconnectedCallback(int idx){
 		RequestTimeout.Instance.Stop();
+		OnlineCore.instance.multiplayer.AbandonGame();
 		Application.LoadLevel(Settings.instance.mainMenuScene);
 	}
 }

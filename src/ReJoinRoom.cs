@@ -135,6 +135,7 @@ public class ReJoinRoom : MatchmakingCondition {
     }
     
     void OnNoInternetCallback(int idx) {
+        OnlineCore.instance.multiplayer.AbandonGame();
         Application.LoadLevel(Settings.instance.mainMenuScene);
     }
 

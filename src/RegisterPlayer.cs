@@ -96,7 +96,7 @@ public class RegisterPlayer : MatchmakingCondition {
 
     /// <summary>
     /// Sends the cached battle id and the user id as an anonymous object. On failure
-    /// OnAddedPlayerFailed calls this again while the timeout stays armed.
+    /// OnAddedPlayerFailed calls this again while its scene lasts.
     /// </summary>
     public void AddDBPlayer() {
         string battleId = OnlineCore.instance.matchmakerCore.battleIdCached;
@@ -145,6 +145,9 @@ public class RegisterPlayer : MatchmakingCondition {
     }
 
     void OnAddedPlayerFailed(PlayFab.PlayFabError error) {
+        // A failure that arrives after this scene was left ends the retries.
+        if (this == null)
+            return;
         AddDBPlayer();
     }
 
@@ -156,6 +159,7 @@ public class RegisterPlayer : MatchmakingCondition {
     
     void OnNoInternetCallback(int idx) {
         RequestTimeout.OnRequestTimedOut -= OnTimedOut;
+        OnlineCore.instance.multiplayer.AbandonGame();
         Application.LoadLevel(Settings.instance.mainMenuScene);
     }
 

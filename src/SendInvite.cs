@@ -129,6 +129,7 @@ public class SendInvite : MatchmakingCondition {
     }
 
     void OnNoInternetCallback(int idx) {
+        OnlineCore.instance.multiplayer.AbandonGame();
         Application.LoadLevel(Settings.instance.mainMenuScene);
     }
 

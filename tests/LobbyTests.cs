@@ -104,7 +104,7 @@ public class LobbyTests : GameTest
 	}
 
 	[Fact]
-	public void NewGameIsRefusedWithoutTicketsAndOfflineFirst()
+	public void NewGameIsRefusedWithoutTicketsAndADropInTheLobbyReturnsToLogin()
 	{
 		Seed();
 		PlayFabServer.Get(alice).tickets = 0;
@@ -116,9 +116,10 @@ public class LobbyTests : GameTest
 		Assert.DoesNotContain("popup", Program.Show());
 
 		OnlineCore.instance.multiplayer.photonClient.Disconnect();
-		Run("wait 1", "call LobbyHook OnClickNewGame", "wait 1");
-		Assert.Contains("bodyLabel: No internet connection.", Program.Show());
-		Assert.Equal("LobbyScene", Application.loadedLevelName);
+		Run("wait 1");
+		Assert.Contains("bodyLabel: Connection lost. Please log in again.", Program.Show());
+		Run("call GoodPopupManager ButtonPressed 0", "wait 1", "call AuthenticationCore RunLoginWithPlayFab alice secret1", "wait 5", "call LobbyHook OnClickNewGame", "wait 1");
+		Assert.Contains("bodyLabel: You have no more tickets.", Program.Show());
 	}
 
 	[Fact]

@@ -170,6 +170,16 @@ public class MatchSetupTests : GameTest
 	}
 
 	[Fact]
+	public void ClassicStartsAfterALeftChallengeLoadingScreen()
+	{
+		SignIn();
+		Run("call LobbyHook OnClickChallenge", "call LobbyHook OnClickRandom", "wait 7", "call MatchmakingAndroidHome OnApplicationPause False");
+		Assert.Contains("Disconnected from server.", Program.Show());
+		Run("call GoodPopupManager ButtonPressed 0", "wait 1", "call LobbyHook OnClickClassic", "call LobbyHook OnClickRandom", "wait 8");
+		Assert.Equal("GameScene", Application.loadedLevelName);
+	}
+
+	[Fact]
 	public void ASavedGameIsRejoinedButAOnePlayerGameGoesBackToTheLobby()
 	{
 		SignIn();
