@@ -25,7 +25,7 @@ public class BasicAchv
 		this.key = key;
 		if (!PlayerPrefs.HasKey(Pref(key, "name")))
 		{
-			PlayerPrefs.SetString(Pref(key, "unlocked"), unlockedDescription);
+			this.unlockedDescription = unlockedDescription;
 			CommitToPlayerPrefs(key, name, lockedDescription, lockedSprite, unlockedSprite, goal, reward);
 		}
 		this.name = PlayerPrefs.GetString(Pref(key, "name"));
@@ -66,20 +66,20 @@ public class BasicAchv
 	}
 
 	/// <summary>
-	/// Under a new key, the progress and unlocked description move over from the old one.
+	/// Under a new key, the progress moves over from the old one; the unlocked description is kept.
 	/// </summary>
 	public void CommitToPlayerPrefs(string key, string name, string lockedDescription,
 		UISprite lockedSprite, UISprite unlockedSprite, int goal, int reward)
 	{
 		if (key != this.key)
 		{
-			PlayerPrefs.SetString(Pref(key, "unlocked"), unlockedDescription);
 			PlayerPrefs.SetInt(Pref(key, "progress"), PlayerPrefs.GetInt(Pref(this.key, "progress")));
 			KillMe();
 			this.key = key;
 		}
 		PlayerPrefs.SetString(Pref(key, "name"), name);
 		PlayerPrefs.SetString(Pref(key, "locked"), lockedDescription);
+		PlayerPrefs.SetString(Pref(key, "unlocked"), unlockedDescription);
 		PlayerPrefs.SetInt(Pref(key, "goal"), goal);
 		PlayerPrefs.SetInt(Pref(key, "reward"), reward);
 		this.name = name;

@@ -24,20 +24,23 @@ public class BattleDataView : MonoBehaviour
 		if (holder == null)
 			return;
 
-		List<BattleData> battles = container.battles;
-		for (int i = 0; i < battles.Count; i++)
+		// A fresh entry for each game: a reused one keeps the labels of another game or state.
+		foreach (GameEntries entry in entries)
 		{
-			if (i == entries.Count)
-				entries.Add(NGUITools.AddChild(holder.gameObject, entryPrefab.gameObject).GetComponent<GameEntries>());
-			entries[i].gameObject.SetActive(true);
-			// Finished and expired games are completed entries.
-			if (battles[i].winner.Count > 0 || battles[i].timeRemaining <= 0)
-				entries[i].setCompletedGamesEntries(battles[i]);
-			else
-				entries[i].setUserGamesData(battles[i]);
+			entry.gameObject.SetActive(false);
+			Destroy(entry.gameObject);
 		}
-		for (int i = battles.Count; i < entries.Count; i++)
-			entries[i].gameObject.SetActive(false);
+		entries.Clear();
+		foreach (BattleData battle in container.battles)
+		{
+			GameEntries entry = NGUITools.AddChild(holder.gameObject, entryPrefab.gameObject).GetComponent<GameEntries>();
+			entries.Add(entry);
+			// Finished and expired games are completed entries.
+			if (battle.winner.Count > 0 || battle.timeRemaining <= 0)
+				entry.setCompletedGamesEntries(battle);
+			else
+				entry.setUserGamesData(battle);
+		}
 
 		UIGrid grid = holder.GetComponent<UIGrid>();
 		if (grid != null)

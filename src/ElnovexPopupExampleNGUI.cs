@@ -12,6 +12,7 @@ public class ElnovexPopupExampleNGUI : MonoBehaviour
 	// Simple OK dialog
 	public void SimpleOKPressed()
 	{
+		PopupManagerNGUI.instance.ShowPopup("This is a simple popup with one button.");
 	}
 
 	// Simple One Button with label overridden

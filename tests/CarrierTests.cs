@@ -154,6 +154,22 @@ public class CarrierTests : GameTest
 	}
 
 	[Fact]
+	public void ATicketReportIsNoDrawSoEveryThirdBoxIsTheRealWorldPrize()
+	{
+		string id = PlayFabServer.Register("alice", "alice@example.com", "secret1");
+		SignIn("alice", "secret1");
+		PlayerPrefs.SetString("UserMobileNumber", Globe);
+		int reports = 0;
+		for (int box = 1; reports < 2 || box % 3 != 1; box++)
+		{
+			int tickets = PlayFabServer.Get(id).tickets;
+			Assert.Equal(box % 3 == 0, OpenBox().Contains("sprite MysteryBox/realWorldReward"));
+			if (PlayFabServer.Get(id).tickets > tickets)
+				reports++;
+		}
+	}
+
+	[Fact]
 	public void NoConnectionGivesOnlyTheRetryPopupAndTheOfflineBoxGivesCoins()
 	{
 		Start("MysteryBoxScene");

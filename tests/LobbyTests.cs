@@ -71,6 +71,22 @@ public class LobbyTests : GameTest
 	}
 
 	[Fact]
+	public void AGameThatFinishedBetweenTwoFetchesShowsOnlyItsCompletedLabels()
+	{
+		Seed();
+		SignIn("alice", "secret1");
+		Run("call LobbyHook OnClickFetchSavedGames", "wait 1");
+		for (int i = 0; i < 5; i++)
+			foreach (string player in new[] { alice, bob })
+				PlayFabServer.RunCloudScript(player, "processMove", new { _battleId = bobGame, _playerMove = "{\"correct\":true}" });
+		Run("call LobbyHook OnClickFetchSavedGames", "wait 1");
+		string lobby = Program.Show();
+		Assert.Contains("/CompletedNameEntry: Bobby", lobby);
+		Assert.DoesNotContain("/RoundLabel:", lobby);
+		Assert.DoesNotContain("/NameEntry:", lobby);
+	}
+
+	[Fact]
 	public void FriendsAreListedWithPicturesAndAPickedFriendIsChallenged()
 	{
 		Seed();

@@ -20,6 +20,9 @@ public class PopupAndAchievementTests : GameTest
 	public void ExampleButtonsShowEachPopupAndWriteTheirStatus()
 	{
 		Start("PopupExampleScene");
+		Run("call ElnovexPopupExampleNGUI SimpleOKPressed");
+		Assert.Contains("This is a simple popup with one button.", Program.Show());
+		Click("OK");
 		Run("call ElnovexPopupExampleNGUI OneButtonCustomPressed");
 		Assert.Contains("error-popup001/bodyLabel: No internet connection!", Program.Show());
 		Click("Reconnect");
@@ -162,7 +165,7 @@ public class PopupAndAchievementTests : GameTest
 		AchvIncrementingHook.IncreaseUseHalfItAchv();
 		AchvIncrementingHook.IncreaseUseExtraTryAchv();
 		Start("LobbyScene");
-		Run("wait 1", "call AchvComponent#1 KillMe");
+		Run("wait 1", "call AchvComponent#1 KillMe", "call AchvComponent#1 CommitChanges");
 		AchvComponent extra = (AchvComponent)Program.Find("AchvComponent#2");
 		extra.key = "extratry_use_v2";
 		extra.myName = "Try Again";
@@ -174,6 +177,10 @@ public class PopupAndAchievementTests : GameTest
 		Assert.Equal("Try Again", PlayerPrefs.GetString("achv_extratry_use_v2_name"));
 		Assert.Equal(1, PlayerPrefs.GetInt("achv_extratry_use_v2_progress"));
 		Assert.Equal("Used Extra try 3 times", PlayerPrefs.GetString("achv_extratry_use_v2_unlocked"));
+		for (int i = 0; i < 3; i++)
+			AchvIncrementingHook.IncreaseUseHalfItAchv();
+		Run("load LobbyScene", "wait 1");
+		Assert.Contains("halfit_use/descriptionLabel: Used Half-it 3 times", Program.Show());
 	}
 
 	[Fact]

@@ -19,6 +19,7 @@ namespace Telco
             public string sms;
             public bool subscribed;
             public int boxes;
+            public float drawnAt = -1f;
         }
 
         static readonly string[] globe = { "0905", "0906", "0915", "0916", "0917", "0926", "0927", "0935", "0936", "0937", "0945", "0953", "0954", "0955", "0956", "0965", "0966", "0967", "0975", "0977", "0995", "0996", "0997" };
@@ -170,6 +171,13 @@ namespace Telco
                         data["OK"] = "Insufficient balance";
                     break;
                 case "1":
+                    // The box's ticket report (the tickets the game gave for a draw answered "2") is no draw: it
+                    // comes at once after that draw. This server's clock runs with game time, as PlayFabServer's does.
+                    if (account.drawnAt >= 0 && UnityEngine.Time.time - account.drawnAt < 1f)
+                    {
+                        account.drawnAt = -1f;
+                        break;
+                    }
                     account.boxes++;
                     if (account.boxes % 3 == 0)
                     {
@@ -178,7 +186,10 @@ namespace Telco
                         data["rewardType"] = account.boxes % 6 == 0 ? "gadget" : "load";
                     }
                     else
+                    {
                         data["reward"] = "2";
+                        account.drawnAt = UnityEngine.Time.time;
+                    }
                     break;
                 case "1995":
                     accounts.Remove(number);
