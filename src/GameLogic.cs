@@ -36,6 +36,7 @@ public class GameLogic : MonoBehaviour
 	private QuestionContainer current;
 	private bool answered, correct, synced;
 	private int powerupsUsed;
+	private UserStatisticsData stats = new UserStatisticsData();
 
 	public int Coins
 	{
@@ -54,6 +55,9 @@ public class GameLogic : MonoBehaviour
 		if (OnlineCore.instance.currentBattleData == null || networking.RunStartGame(null, OnUpdateRoundData, null) == null)
 			return;
 		NetworkingCore.OnSyncedMoveReceived += OnSyncedMoveReceived;
+		PlayFabBackend.OnGetUserStatistics += OnGetUserStatistics;
+		stats.New();
+		OnlineCore.instance.backend.GetUserStatistics();
 
 		battle = networking.GetCurrentBattleData();
 		mode = (GameMode)battle.gameMode;
@@ -76,12 +80,13 @@ public class GameLogic : MonoBehaviour
 	void OnDestroy()
 	{
 		NetworkingCore.OnSyncedMoveReceived -= OnSyncedMoveReceived;
+		PlayFabBackend.OnGetUserStatistics -= OnGetUserStatistics;
 		swipeHandler.UnsubscribeEvents();
 	}
 
 	/// <summary>
 	/// Classic: a question a turn, its category from the randomizer, until the backend ends the game
-	/// (an empty turn). The backend plays a bot's turn at once.
+	/// (an empty turn). A bot's turn goes with ours.
 	/// </summary>
 	IEnumerator CoPlayClassic()
 	{
@@ -102,7 +107,7 @@ public class GameLogic : MonoBehaviour
 			yield return StartCoroutine(gameUi.ShowPromptPanel(category));
 			yield return StartCoroutine(CoAsk(LocalDatabase.instance.questionFactory.GenerateQuestion(category), yourMoves + 1, total));
 			synced = false;
-			OnlineCore.instance.networkingCore.ProcessMove(moves[moves.Count - 1], You);
+			OnlineCore.instance.networkingCore.ProcessMove(moves[moves.Count - 1], You, isBot ? BotMove(category) : null);
 			while (!synced)
 				yield return null;
 		}
@@ -125,7 +130,7 @@ public class GameLogic : MonoBehaviour
 		{
 			botMoves = new List<PlayerMove>();
 			for (int i = theirMoves; i < total; i++)
-				botMoves.Add(new PlayerMove { category = battle.questions[i].Data.category, correct = UnityEngine.Random.value < 0.5f, time = UnityEngine.Random.Range(2000, 8000) });
+				botMoves.Add(BotMove(battle.questions[i].Data.category));
 		}
 		OnlineCore.instance.networkingCore.ProcessAllMoves(moves, You, botMoves);
 		gameUi.ShowWaitingBlitz(You, opponent.playerId, OnlineCore.instance.userPlayerData.DisplayName, opponent.DisplayName, yourScore, (gameTimerEndTimestamp - DateTime.Now).TotalMilliseconds);
@@ -134,18 +139,26 @@ public class GameLogic : MonoBehaviour
 		ShowResults();
 	}
 
+	PlayerMove BotMove(string category)
+	{
+		return new PlayerMove { category = category, correct = UnityEngine.Random.value < 0.5f, time = UnityEngine.Random.Range(2000, 8000) };
+	}
+
 	IEnumerator CoAsk(QuestionContainer question, int number, int total)
 	{
 		powerupsLogic.ResetUsage();
 		powerupsUsed = 0;
 		questionId = question.questionId;
 		answerIndex = question.Type == QuestionType.JackAttack ? question.Data.answerIndex : question.choiceSequence.IndexOf(question.Data.answerIndex);
+		PlaceChoiceButtons(false);
 		gameUi.ShowGamePanel();
 		gameUi.UpdateQuestion(question);
 		gameUi.UpdateChoices(question);
 		gameUi.UpdateCurrentQuestionNum(number, total);
 		if (question.Type == QuestionType.DisOrDat)
 			swipeHandler.SubscribeEvents();
+		if (question.Type == QuestionType.JackAttack)
+			yield return StartCoroutine(CoShuffle());
 		float askedAt = Time.time;
 		answered = false;
 		current = question;
@@ -153,12 +166,48 @@ public class GameLogic : MonoBehaviour
 			yield return null;
 		current = null;
 		swipeHandler.UnsubscribeEvents();
+		gameUi.FlipChoiceButtons(false);
 		if (!answered)
 			yield break;
 		moves.Add(new PlayerMove { category = question.Data.category, difficulty = question.Data.difficulty, time = (long)((Time.time - askedAt) * 1000),
 			correct = correct, questionType = question.questionType, timestamp = Time.time, powerupUsed = powerupsUsed });
+		stats.OnQuestionAnswered(question.Data.category, correct);
+		OnlineCore.instance.backend.UpdateUserStatistics(stats);
 		gameUi.UpdateTotalScore(yourScore, theirScore);
 		yield return new WaitForSeconds(1.5f);
+	}
+
+	/// <summary>
+	/// Shuffle: the choices shown, then face down while the buttons change places; a tap finds the
+	/// right one by its ChoiceIndex.
+	/// </summary>
+	IEnumerator CoShuffle()
+	{
+		yield return new WaitForSeconds(2f);
+		gameUi.FlipChoiceButtons(true);
+		gameUi.DisableClickFunctionOfChoiceButtons();
+		gameUi.PlaceChoiceButtonsOnScreenBottom();
+		yield return new WaitForSeconds(0.5f);
+		PlaceChoiceButtons(true);
+		gameUi.EnableClickFunctionOfChoiceButtons();
+	}
+
+	/// <summary>
+	/// The grid lays the choice buttons out by name: they take the names in pool order, or at random.
+	/// </summary>
+	void PlaceChoiceButtons(bool atRandom)
+	{
+		List<string> names = new List<string>();
+		for (int i = 0; i < 4; i++)
+			names.Add(PoolManager.Pools["ChoicesPool"][i].name);
+		names.Sort(StringComparer.Ordinal);
+		for (int i = 0; i < 4; i++)
+		{
+			int pick = atRandom ? UnityEngine.Random.Range(0, names.Count) : 0;
+			PoolManager.Pools["ChoicesPool"][i].name = names[pick];
+			names.RemoveAt(pick);
+		}
+		gameUi.RepositionButtonsOnGrid();
 	}
 
 	/// <summary>
@@ -204,6 +253,15 @@ public class GameLogic : MonoBehaviour
 		synced = true;
 		OnlineCore.instance.networkingCore.SendRoundData(turn, sync.roundNumber, yourScore, yourMoves, yourTime);
 		gameUi.UpdateTotalScore(yourScore, theirScore);
+	}
+
+	/// <summary>
+	/// The statistics the player has, over the new counters (all of them for a player with none).
+	/// </summary>
+	void OnGetUserStatistics(UserStatisticsData data)
+	{
+		foreach (KeyValuePair<string, int> stat in data.Get())
+			stats.Get()[stat.Key] = stat.Value;
 	}
 
 	/// <summary>

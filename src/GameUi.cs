@@ -576,6 +576,7 @@ public class GameUi : MonoBehaviour
         
         // Leaves the multiplayer game before the scene changes.
         OnlineCore.instance.multiplayer.LeaveGame();
+        OnlineCore.instance.authenticationCore.FetchPlayerData();
 
         // Routes to the mystery box scene on every multiple of "games_before_mystery_box", and
         // when GamesPlayed is 0, unless the box has already been claimed. The setting must be

@@ -56,6 +56,7 @@ public class MultiplayerDebugLogic : MonoBehaviour
 	void OnGetUserStatistics(UserStatisticsData data) 
 	{
 		Debug.Log("on-get-user-statistics");
+		data.print();
 	}
 	
 	void OnRegister() 

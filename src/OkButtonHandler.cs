@@ -13,6 +13,7 @@ public class OkButtonHandler : MonoBehaviour {
     public void OnOkButtonClick() {
 
         soundPlayer.SFXClickSound();
+        OnlineCore.instance.authenticationCore.FetchPlayerData();
 
         Application.LoadLevel("LobbyScene");
     }

@@ -156,4 +156,13 @@ public class PlayFabBackend : MonoBehaviour
                 OnGetUserStatistics(data);
         }, Fail(null));
     }
+
+    public void UpdateUserStatistics(UserStatisticsData data)
+    {
+        PlayFabClientAPI.UpdateUserStatistics(new UpdateUserStatisticsRequest { UserStatistics = data.Get() }, result =>
+        {
+            if (OnUpdateUserStatistics != null)
+                OnUpdateUserStatistics();
+        }, Fail(null));
+    }
 }

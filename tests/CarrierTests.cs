@@ -104,6 +104,7 @@ public class CarrierTests : GameTest
 		Assert.Contains("cointicketValue: " + (a.coins > 100 ? a.coins - 100 : a.tickets - 3), screen);
 		Run("call OkButtonHandler OnOkButtonClick", "wait 1");
 		Assert.Equal("LobbyScene", Application.loadedLevelName);
+		Assert.Equal(new[] { a.coins, a.tickets }, new[] { OnlineCore.instance.userPlayerData.coins, OnlineCore.instance.userPlayerData.tickets });
 	}
 
 	[Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using ExitGames.Client.Photon;
 using ExitGames.Client.Photon.LoadBalancing;
@@ -84,13 +85,17 @@ public class MatchTests : GameTest
 	}
 
 	/// <summary>
-	/// A swipe over the choice (heard on ninja questions only), then a tap (ignored on them).
+	/// A swipe over the choice (heard on ninja questions only), then a tap (ignored on them), again
+	/// while a shuffle question still shows its choices.
 	/// </summary>
 	static string Answer(int slot)
 	{
-		EasyTouch.Swipe(new Gesture { position = new Vector2(Choice(slot).position.x, Choice(slot).position.y) });
-		Choice(slot).GetComponent<UIButton>().Click();
-		Run("wait 0.1");
+		for (int i = 0; i < 8 && !Program.Show().Contains(Choice(slot).name + "/c"); i++)
+		{
+			EasyTouch.Swipe(new Gesture { position = new Vector2(Choice(slot).position.x, Choice(slot).position.y) });
+			Choice(slot).GetComponent<UIButton>().Click();
+			Run("wait 0.5");
+		}
 		return Program.Show();
 	}
 
@@ -99,20 +104,31 @@ public class MatchTests : GameTest
 		return GameObject.Find(name).GetComponent<UIButton>();
 	}
 
+	/// <summary>
+	/// Shuffle questions: the choices turn face down and trade places; the right button scores
+	/// wherever it went. The answers are counted into the statistics the player had.
+	/// </summary>
 	[Fact]
 	public void ClassicMatchAgainstTheBotPlaysEachTurnToTheResultsAndBackToTheLobby()
 	{
+		PlayFabServer.titleData["questionpercent_normal"] = PlayFabServer.titleData["questionpercent_ninja"] = "0";
 		string you = StartMatch("Classic");
+		PlayFabServer.SetStatistic(you, "science_correct", 7);
 		string screen = Await("theirNameCategory: Quiz Bot");
 		Assert.Contains("yourScoreLabel: 0", screen);
 		Assert.Contains("coinsLabel: 100", screen);
 		Assert.Contains("chosenCategoryLabel: ", Await("categoryPromptPanel/chosenCategoryLabel"));
+		HashSet<float> places = new HashSet<float>();
 		for (int turn = 1; turn <= 5; turn++)
 		{
 			Await("currentQuestionNum: " + turn + "/5");
+			Run("wait 3");
+			Assert.DoesNotContain("/Label", Program.Show());
+			places.Add(Choice(Logic.answerIndex).localPosition.x);
 			int slot = turn <= 3 ? Logic.answerIndex : Wrong;
-			Assert.Contains("ChoiceButton00" + (slot + 1) + (turn <= 3 ? "/check" : "/cross"), Answer(slot));
+			Assert.Contains(Choice(slot).name + (turn <= 3 ? "/check" : "/cross"), Answer(slot));
 		}
+		Assert.True(places.Count > 1);
 		PlayFabServer.Battle b = PlayFabServer.battles.Values.Single();
 		string bot = b.players.Single(p => p != you);
 		screen = Await("resultsPanel/reward");
@@ -125,8 +141,12 @@ public class MatchTests : GameTest
 		Assert.Contains("reward: " + PlayFabServer.titleData["coinreward_normal_" + result], screen);
 		Hashtable room = PhotonServer.Find(b.id).CustomProperties;
 		Assert.Equal(new object[] { "", 3, 5 }, new[] { room["ct"], room["ps0"], room["mc0"] });
+		Dictionary<string, int> stats = PlayFabServer.Statistics(you);
+		Assert.Equal(new[] { 5, 10, 10, 2 }, new[] { stats.Where(s => s.Key.EndsWith("_total")).Sum(s => s.Value),
+			stats.Where(s => s.Key.EndsWith("_correct")).Sum(s => s.Value), stats["total_answered"], stats["player_level"] });
 		Run("call GameUi BackButtonHandler", "wait 1");
 		Assert.Equal("LobbyScene", Application.loadedLevelName);
+		Assert.Equal(PlayFabServer.Get(you).coins, OnlineCore.instance.userPlayerData.coins);
 	}
 
 	[Fact]

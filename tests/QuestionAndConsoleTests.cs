@@ -72,20 +72,9 @@ public class QuestionAndConsoleTests : GameTest
 	{
 		string id = PlayFabServer.Register("console", "console@example.com", "secret123");
 		PlayFabServer.SetStatistic(id, "science_correct", 11);
-		UserStatisticsData fetched = null;
-		System.Action<UserStatisticsData> seen = d => fetched = d;
-		PlayFabBackend.OnGetUserStatistics += seen;
-		try
-		{
-			Start("BackendConsoleScene");
-			Run("wait 3", "key B", "key A", "wait 1");
-		}
-		finally
-		{
-			PlayFabBackend.OnGetUserStatistics -= seen;
-		}
-		Assert.Equal(11, fetched.Get("science_correct"));
-		Assert.True(Logged("on-get-user-statistics"));
+		Start("BackendConsoleScene");
+		Run("wait 3", "key B", "key A", "wait 1");
+		Assert.True(Logged("userstats:  science_correct = 11"));
 		Assert.True(Logged("Question : What gas do plants absorb from the air to make food?"));
 		Assert.True(Logged("Question Answer: Carbon dioxide"));
 		Assert.Equal(8, UnityHost.log.Count(l => l.StartsWith("Choice ")));

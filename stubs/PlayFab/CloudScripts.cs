@@ -104,11 +104,7 @@ namespace PlayFab
                 case "processMove":
                     b = Find(Str(a, "_battleId"));
                     Move(b, Str(a, "_playerId") ?? me.id, Parse(Str(a, "_playerMove")));
-                    JToken ai = Parse(Str(a, "_aiMove"));
-                    // In a classic game the server plays a bot's turn the client did not send.
-                    if (ai == null && b.gm != 2 && b.turn == Bot(b))
-                        ai = new JObject { ["category"] = "bot", ["time"] = 5000, ["correct"] = random.Next(2) == 0 };
-                    Move(b, Bot(b), ai);
+                    Move(b, Bot(b), Parse(Str(a, "_aiMove")));
                     return Sync(b);
                 case "processAllMoves":
                     b = Find(Str(a, "_battleId"));
@@ -268,22 +264,9 @@ namespace PlayFab
                 b.scores[playerId]++;
             if (((int?)move["powerupUsed"] ?? 0) != 0)
                 p.coins = Math.Max(0, p.coins - 10);
-            string cat = ((string)move["category"] ?? "").ToLowerInvariant().Replace(' ', '_');
-            Count(p, "total_answered", 1);
-            Count(p, cat + "_total", 1);
-            Count(p, "correct_answered", correct ? 1 : 0);
-            Count(p, cat + "_correct", correct ? 1 : 0);
-            p.stats["player_level"] = p.stats["correct_answered"] / 5;
             if (b.gm != 2 && b.players.Count == 2)
                 b.turn = b.players.First(x => x != playerId);
             Settle(b);
-        }
-
-        static void Count(Account p, string stat, int by)
-        {
-            int v;
-            p.stats.TryGetValue(stat, out v);
-            p.stats[stat] = v + by;
         }
 
         // Ends a battle once both players made every move (the questions, or numrounds_classic turns) or its time ran out.

@@ -85,4 +85,6 @@ namespace PlayFab.ClientModels
 
     public class GetUserStatisticsRequest { }
     public class GetUserStatisticsResult { public Dictionary<string, int> UserStatistics; }
+    public class UpdateUserStatisticsRequest { public Dictionary<string, int> UserStatistics; }
+    public class UpdateUserStatisticsResult { }
 }

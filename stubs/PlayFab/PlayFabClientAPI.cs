@@ -117,6 +117,16 @@ namespace PlayFab
             Call(true, () => new GetUserStatisticsResult { UserStatistics = PlayFabServer.Statistics(SessionPlayerId) }, ok, fail);
         }
 
+        public static void UpdateUserStatistics(UpdateUserStatisticsRequest request, Action<UpdateUserStatisticsResult> ok, Action<PlayFabError> fail)
+        {
+            Call(true, () =>
+            {
+                foreach (KeyValuePair<string, int> stat in request.UserStatistics)
+                    PlayFabServer.SetStatistic(SessionPlayerId, stat.Key, stat.Value);
+                return new UpdateUserStatisticsResult();
+            }, ok, fail);
+        }
+
         public static void RunCloudScript(RunCloudScriptRequest request, Action<RunCloudScriptResult> ok, Action<PlayFabError> fail)
         {
             Call(true, () => new RunCloudScriptResult
