@@ -98,13 +98,14 @@ public class UserStatisticsData : DataObj
 	{			
 		List<string> categories = LocalDatabase.instance.multipleChoiceDataPool.GetCategories();
 		int totalCorrect = 0;
+		int totalAnswered = 0;
 		for (int i = 0; i < categories.Count; i++) {
 			totalCorrect += stats [stringCorrect (categories [i])];
+			totalAnswered += stats [stringTotal (categories [i])];
 		}
-		// TOTAL_ANSWERED is set to the sum of correct answers across categories, not of all
-		// answers.
-		stats [TOTAL_ANSWERED] = totalCorrect;
-		// The level is recomputed from that sum each time, so it never needs its own increment.
+		// TOTAL_ANSWERED is set to the sum of all answers across categories.
+		stats [TOTAL_ANSWERED] = totalAnswered;
+		// The level is recomputed from the correct answers each time, so it never needs its own increment.
 		stats [LEVEL] = GetLevel (totalCorrect);
 	}
 

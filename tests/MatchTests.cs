@@ -142,7 +142,7 @@ public class MatchTests : GameTest
 		Hashtable room = PhotonServer.Find(b.id).CustomProperties;
 		Assert.Equal(new object[] { "", 3, 5 }, new[] { room["ct"], room["ps0"], room["mc0"] });
 		Dictionary<string, int> stats = PlayFabServer.Statistics(you);
-		Assert.Equal(new[] { 5, 10, 10, 2 }, new[] { stats.Where(s => s.Key.EndsWith("_total")).Sum(s => s.Value),
+		Assert.Equal(new[] { 5, 10, 5, 2 }, new[] { stats.Where(s => s.Key.EndsWith("_total")).Sum(s => s.Value),
 			stats.Where(s => s.Key.EndsWith("_correct")).Sum(s => s.Value), stats["total_answered"], stats["player_level"] });
 		Run("call GameUi BackButtonHandler", "wait 1");
 		Assert.Equal("LobbyScene", Application.loadedLevelName);
@@ -153,6 +153,8 @@ public class MatchTests : GameTest
 	public void ChallengeAgainstTheBotSendsEveryMoveAtTheEndAndEveryThirdGameOpensTheMysteryBox()
 	{
 		string you = StartMatch("Challenge");
+		// The backend's own bot, as a classic match against it leaves it, has the id BotFactory's bot gets.
+		PlayFabServer.RunCloudScript(you, "fetchRandomOpponent", new { no = 10 });
 		PlayerPrefs.SetInt("GamesPlayed", 2);
 		for (int q = 1; q <= 5; q++)
 		{
@@ -165,6 +167,8 @@ public class MatchTests : GameTest
 		string bot = b.players.Single(p => p != you);
 		Assert.Equal(new[] { 3, 5, 5 }, new[] { b.scores[you], b.moves[you], b.moves[bot] });
 		Assert.Contains("resultsPanel/theirScore: " + b.scores[bot], screen);
+		string botName = JsonReader.Deserialize<PlayerData>((string)PhotonServer.Find(b.id).CustomProperties["pd1"]).DisplayName;
+		Assert.Contains("theirNameResult: " + botName.Split(' ')[0] + "\n", screen);
 		Run("call GameUi BackButtonHandler", "wait 1");
 		Assert.Equal("MysteryBoxScene", Application.loadedLevelName);
 	}

@@ -90,7 +90,8 @@ namespace PlayFab
                     b = Find(Str(a, "_gameId"));
                     string botId = Str(a, "_playerId");
                     if (!accounts.ContainsKey(botId))
-                        accounts[botId] = new Account { id = botId, bot = true, displayName = Str(a, "_displayName") ?? "Bot" };
+                        accounts[botId] = new Account { id = botId, bot = true, displayName = "Bot" };
+                    accounts[botId].displayName = Str(a, "_displayName") ?? accounts[botId].displayName;
                     Join(b, botId);
                     return BattleJson(b).ToString(Formatting.None);
                 case "validateGame":
