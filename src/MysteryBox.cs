@@ -42,7 +42,7 @@ public class MysteryBox : MonoBehaviour {
     private string telcoCheckPass = "YOUR_TELCO_CHECK_PASSWORD";
 
     [HideInInspector]
-    public   string telcoCheckURL = "http://203.0.113.10/services/app01/telcocheck/input"; 
+    public   string telcoCheckURL = "https://203.0.113.10/services/app01/telcocheck/input"; 
 
 
     void Start () {
@@ -227,7 +227,7 @@ public class MysteryBox : MonoBehaviour {
 
         GoodPopupManager.instance.HideLoadingPopup();
 
-        if (coinValue <= 6)
+        if (coinValue < 6)
         {
             coin += 10;  
             cointicketValue.text = "10 Coins";              
@@ -465,6 +465,10 @@ public class MysteryBox : MonoBehaviour {
                         
                     print("RealWorld smart");
                 } 
+                else
+                {
+                    StartCoroutine(CoStartRWConfetti(0.5f));
+                }
             }
         
         }

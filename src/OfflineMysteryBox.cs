@@ -135,7 +135,7 @@ public class OfflineMysteryBox : MonoBehaviour {
 
         GoodPopupManager.instance.HideLoadingPopup();
 
-        if (coinValue <= 6)
+        if (coinValue < 6)
         {
             coin += 10;  
             cointicketValue.text = "10 Coins";              

@@ -65,7 +65,7 @@ public class Subscription : MonoBehaviour {
 
 	#region Telco Check & Promo Code
 	[HideInInspector]
-	public string telcoCheckURL = "http://203.0.113.10/services/app01/telcocheck/input";
+	public string telcoCheckURL = "https://203.0.113.10/services/app01/telcocheck/input";
 	string telcoCheckUser = "YOUR_TELCO_CHECK_USER";
 	string telcoCheckPass = "YOUR_TELCO_CHECK_PASSWORD";
 
@@ -452,6 +452,9 @@ public class Subscription : MonoBehaviour {
 			if (!string.IsNullOrEmpty(callUrl.error))
 			{
 				Debug.Log("ERROR");
+				subsButtonErrorMessage.text = "Server Error. Please try again later.";
+				subsButtonPanel.SetActive(true);
+				NGUITools.SetActive(loadingKuyaKim, false);
 			}
 			else
 			{

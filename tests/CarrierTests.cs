@@ -35,6 +35,15 @@ public class CarrierTests : GameTest
 		Run("call Subscription AutoSubscribe", "wait 1");
 		Assert.Contains("subsErrorLabel: Server error. Please try again.", Program.Show());
 		Assert.Equal(Scenes.FirstScene, Application.loadedLevelName);
+
+		// A telco check the server can't answer says so and takes the loading screen down.
+		Run("load " + Scenes.FirstScene);
+		Subscription sub = Object.FindObjectOfType<Subscription>();
+		sub.telcoCheckURL = "http://127.0.0.1:1/telcocheck";
+		Run("wait 2");
+		Assert.Contains("subsButtonErrorMessage: Server Error. Please try again later.", Program.Show());
+		Assert.False(sub.loadingKuyaKim.activeSelf);
+		Assert.Equal(Scenes.FirstScene, Application.loadedLevelName);
 	}
 
 	[Fact]
@@ -141,7 +150,7 @@ public class CarrierTests : GameTest
 	[Fact]
 	public void RealWorldPrizeTextFollowsTheNumbersCarrier()
 	{
-		foreach (string number in new[] { Globe, Smart })
+		foreach (string number in new[] { Globe, Smart, "09001234567" })
 		{
 			Reset();
 			PlayerPrefs.SetString("UserMobileNumber", number);

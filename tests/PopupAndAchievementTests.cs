@@ -109,8 +109,12 @@ public class PopupAndAchievementTests : GameTest
 		ngui.ShowPopup("Sure?", "Yes", "No", i => index = i);
 		Click("No");
 		Assert.Equal(1, index);
+		// A popup shown over an open one takes the place of its buttons.
+		ngui.ShowPopup("Sure?", "Yes", "No", i => index = i);
 		ngui.ShowPopup("Hello <color=highlight>you</color>");
+		Run("wait 0.1");
 		Assert.Contains("textWidget: Hello [FFCC00]you[-]", Program.Show());
+		Assert.DoesNotContain("Label: Yes", Program.Show());
 		Click("OK");
 		Assert.Equal("Kim", text);
 		Assert.False(ngui.popupPanel.activeSelf);

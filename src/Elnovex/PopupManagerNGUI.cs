@@ -140,8 +140,12 @@ namespace Elnovex
 
 		protected void PreparePopup (string text, Delegate callbackMethod)
 		{
-			// Hides the buttons and input left by the previous popup. AddButton reactivates the
-			// grid, so a loading screen shows text only.
+			// Destroys the buttons and hides the input left by the previous popup. AddButton reactivates
+			// the grid, so a loading screen shows text only.
+			foreach(Transform child in popupButtonParent.GetChildList()){
+				popupButtonParent.RemoveChild(child);
+				Destroy (child.gameObject);
+			}
 			NGUITools.SetActive(popupButtonParent.gameObject, false);
 			inputWidget.gameObject.SetActive(false);
 
