@@ -275,9 +275,7 @@ public class AuthenticationCore : OnlineCoreElement
         {
             LinkFacebookAccount(SocialCore.instance.facebook.UserAccessToken);
 
-            // Waits with no exit of its own: if linking fails, the failure handler does not set
-            // isFacebookAccountLinked, so this loop ends only when the sequence is stopped from
-            // outside.
+            // A failed link stops the sequence from its failure handler, as the other steps do.
             while (!isFacebookAccountLinked)
             {
                 yield return null;
@@ -342,6 +340,11 @@ public class AuthenticationCore : OnlineCoreElement
     void OnLinkFacebookAccountFailed(PlayFabError error)
     {
         OnRunCloudScriptFailed(error);
+        if (OnPreLobbySequenceFailed != null)
+        {
+            OnPreLobbySequenceFailed();
+        }
+        StopSafeSequence();
     }
 
     void OnUnlinkFacebookAccountSuccess(UnlinkFacebookAccountResult result)
@@ -366,7 +369,7 @@ public class AuthenticationCore : OnlineCoreElement
     }
 
     void OnLoginWithAndroidDeviceIdFailed(PlayFabError error) {
-        OnRunCloudScriptFailed(error);
+        OnLoginFailed(error);
     }
 
     public void FetchPlayerData(string _playerId)
@@ -409,15 +412,7 @@ public class AuthenticationCore : OnlineCoreElement
             isNewlyCreatedAccount = true;
         }
         isFlagLogin = isAuthenticated = true;
-
-        // The Facebook sequence raises OnLoginSequenceSucess here and again when
-        // CoRunLoginWithFacebook finishes, so listeners can be called twice for one login.
-        if (OnLoginSequenceSucess != null)
-        {
-            OnLoginSequenceSucess();
-        }
-
-
+        // OnLoginSequenceSucess is raised once, when CoRunLoginWithFacebook finishes.
     }
 
     void OnLoginFailed(PlayFabError error)
@@ -512,7 +507,8 @@ public class AuthenticationCore : OnlineCoreElement
     {
         // Call the generic callback from the OnlineCore::Backend
         OnRunCloudScriptSuccess(result);
-        // The fetched container is both stored on OnlineCore for later use and passed to the view.
+        // The fetched container is stored on OnlineCore for later use and passed to the view and to
+        // the callback given to RunFetchSavedGames.
         BattleDataContainer bc = JsonReader.Deserialize<BattleDataContainer>(result.ResultsEncoded);
        
         OnlineCore.instance.preLoadedBattleDataContainer = bc;
@@ -525,6 +521,11 @@ public class AuthenticationCore : OnlineCoreElement
         // Requires the view field to be assigned in the Inspector; the container is loaded into it
         // on every successful fetch.
         view.Load(bc);
+
+        if (OnFetchSavedGameCallback != null)
+        {
+            OnFetchSavedGameCallback(bc);
+        }
 
         isFlagPreLoadSavedGames = true;
     }
@@ -567,12 +568,9 @@ public class AuthenticationCore : OnlineCoreElement
         isFlagSettings = true;
     }
 
-    /// <summary>
-    /// No error is passed on here, unlike the other failure handlers, which all call
-    /// OnRunCloudScriptFailed.
-    /// </summary>
     void OnFetchGameSettingsFailed(PlayFabError error)
     {
+        OnRunCloudScriptFailed(error);
         if (OnPreLobbySequenceFailed != null)
         {
             OnPreLobbySequenceFailed();

@@ -104,6 +104,9 @@ public class ConditionLoader : MonoBehaviour
 		// Clears any timeout still armed before leaving the scene.
 		RequestTimeout.Instance.Stop ();
 		loadingText = "Starting Game";
+		if (OnUpdatedLoadingText != null) {
+			OnUpdatedLoadingText (loadingText);
+		}
 		yield return new WaitForSeconds (loadSceneDelay);
 		Application.LoadLevel (sceneToLoad);
 		yield return null;

@@ -9,6 +9,8 @@ using Elnovex;
 /// free.
 /// </summary>
 public class InvitesListener : MonoBehaviour {
+	bool isTimedOut;
+
 	public bool HasPendingInvite{
 		get { return (PlayerPrefs.GetString("challenge-invite", string.Empty) != string.Empty);}
 	}
@@ -59,6 +61,7 @@ public class InvitesListener : MonoBehaviour {
 			RequestTimeout.OnRequestTimedOut -= OnFetchInvitesTimedOut;
 			RequestTimeout.OnRequestTimedOut += OnFetchInvitesTimedOut;
 			RequestTimeout.Instance.SetTime(RequestTimeout.DEFAULT_TIME);
+			isTimedOut = false;
 			RunFetchInvitesOnAccept();
 		}
 		if(responseIndex == 0){
@@ -72,6 +75,10 @@ public class InvitesListener : MonoBehaviour {
 	}
 
 	void OnFetchInvitesAcceptSuccess(RunCloudScriptResult result){
+		// An answer after the timeout popup is dropped.
+		if(isTimedOut){
+			return;
+		}
 		RequestTimeout.OnRequestTimedOut -= OnFetchInvitesTimedOut;
 		ElnovexSingleton<GoodPopupManager>.instance.HideLoadingPopup();
 		RequestTimeout.Instance.Stop();
@@ -99,9 +106,10 @@ public class InvitesListener : MonoBehaviour {
 	}
 
 	void OnFetchInvitesAcceptFailed(PlayFabError error){
-		// Retries with no limit; only the RequestTimeout handler ends the loop from the user's
-		// side.
-		RunFetchInvitesOnAccept();
+		// Retries with no limit until the RequestTimeout handler ends the loop.
+		if(!isTimedOut){
+			RunFetchInvitesOnAccept();
+		}
 	}
 
 	void OnGameExpiredCallback(int idx){
@@ -115,6 +123,7 @@ public class InvitesListener : MonoBehaviour {
 	/// </summary>
 	void OnFetchInvitesTimedOut(){
 		RequestTimeout.OnRequestTimedOut -= OnFetchInvitesTimedOut;
+		isTimedOut = true;
 		ElnovexSingleton<GoodPopupManager>.instance.HideLoadingPopup();
 		ElnovexSingleton<GoodPopupManager>.instance.ShowErrorPopup("No Internet Connection. Verify data connection and try again.", "Ok", OnNoInternetConnection);
 	}

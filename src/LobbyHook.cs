@@ -197,8 +197,9 @@ public class LobbyHook : MultiplayerHook
     public void OnClickDemoInvite()
     {
         // Needs a selected friend; selectedPlayerData is null after OnClickRandom or
-        // OnClickFriend.
-        OnlineCore.instance.messagingCore.RunSendPushChallengeInvite(selectedPlayerData.playerId, "0000");
+        // OnClickFriend, and then nothing is sent.
+        if (selectedPlayerData != null)
+            OnlineCore.instance.messagingCore.RunSendPushChallengeInvite(selectedPlayerData.playerId, "0000");
     }
 
     #endregion BUTTONS
@@ -208,9 +209,9 @@ public class LobbyHook : MultiplayerHook
         var selected = OnlineCore.instance.pollingCore.FetchFriendWithId(friendId);
         selectedPlayerData = selected;
 
-        // The game is started even when no friend matched friendId, so RunNewGame may receive a
-        // null opponent; the null is only logged afterwards.
-        OnClickNewGame();
+        // The game is started only when a friend matched friendId; a null is logged.
+        if (selected != null)
+            OnClickNewGame();
 
         if (selected == null)
         {

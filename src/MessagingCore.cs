@@ -144,7 +144,7 @@ public class MessagingCore : OnlineCoreElement
 
         // The last entry is treated as the most recent invite.
         InviteData invite = invites[invites.Count - 1];
-        string name = OnlineCore.instance.userPlayerData.DisplayName;
+        string name = invite.sender;
 
         currentlyShownInvite = invite;
 
@@ -445,7 +445,7 @@ public class MessagingCore : OnlineCoreElement
 
         InviteDataContainer data = PlayFab.Serialization.JsonFx.JsonReader.Deserialize<InviteDataContainer>(result.ResultsEncoded);
 
-        if (data.invites.Count == 0)
+        if (data == null || data.invites.Count == 0)
         {
             return;
         }

@@ -96,7 +96,7 @@ public class RegisterPlayer : MatchmakingCondition {
 
     /// <summary>
     /// Sends the cached battle id and the user id as an anonymous object. On failure
-    /// OnAddedPlayerFailed calls this again while its scene lasts.
+    /// OnAddedPlayerFailed calls this again until the timeout or the end of its scene.
     /// </summary>
     public void AddDBPlayer() {
         string battleId = OnlineCore.instance.matchmakerCore.battleIdCached;
@@ -145,8 +145,8 @@ public class RegisterPlayer : MatchmakingCondition {
     }
 
     void OnAddedPlayerFailed(PlayFab.PlayFabError error) {
-        // A failure that arrives after this scene was left ends the retries.
-        if (this == null)
+        // A failure that arrives after the timeout popup or after this scene was left ends the retries.
+        if (this == null || isTimedOut)
             return;
         AddDBPlayer();
     }
@@ -154,6 +154,7 @@ public class RegisterPlayer : MatchmakingCondition {
     
     void OnTimedOut(){
         RequestTimeout.OnRequestTimedOut -= OnTimedOut;
+        isTimedOut = true;
         Elnovex.GoodPopupManager.instance.ShowErrorPopup("No Internet Connection. Verify data connection and try again.", "Ok", OnNoInternetCallback);
     }
     
@@ -168,6 +169,7 @@ public class RegisterPlayer : MatchmakingCondition {
     #region Variables
 
     private bool isRegistered = false;
+    private bool isTimedOut;
     private float waitingTime;
     private PlayerData bot;
 

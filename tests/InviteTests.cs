@@ -86,6 +86,24 @@ public class InviteTests : GameTest
 	}
 
 	[Fact]
+	public void FetchedInvitesNameTheirSenderAndAnAcceptThatTimesOutStopsAsking()
+	{
+		SignIn();
+		Invite("g1");
+		Run("call GoodPopupManager HidePopup", "call MessagingCore RunFetchInvites", "wait 1");
+		Assert.Contains(bob + Settings.instance.GetString("push_msg_invite"), Program.Show());
+		Run("call GoodPopupManager HidePopup");
+
+		Invite("g2");
+		PlayFabClientAPI.SessionPlayerId = null;
+		Run("call GoodPopupManager ButtonPressed 1", "wait 31");
+		Assert.Contains("No Internet Connection.", Program.Show());
+		int tries = UnityHost.log.Count(l => l.StartsWith("PlayFab error"));
+		Run("wait 1");
+		Assert.Equal(tries, UnityHost.log.Count(l => l.StartsWith("PlayFab error")));
+	}
+
+	[Fact]
 	public void AcceptWithNoLiveInviteSaysExpiredAndANewInviteWaitsForThePopup()
 	{
 		SignIn();

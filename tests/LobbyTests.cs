@@ -48,7 +48,10 @@ public class LobbyTests : GameTest
 	{
 		Seed();
 		SignIn("alice", "secret1");
-		Run("call LobbyHook OnClickFetchSavedGames", "wait 1");
+		BattleDataContainer fetched = null;
+		OnlineCore.instance.authenticationCore.RunFetchSavedGames(c => fetched = c);
+		Run("wait 1");
+		Assert.Equal(2, fetched.battles.Count);
 		string lobby = Program.Show();
 		foreach (string line in new[] { "/NameEntry: Bobby", "/Score1: 0", "/Score2: 1", "/RoundLabel: Your Turn",
 			"/CompletedNameEntry: carol", "/CompletedScore1: 1", "/CompletedScore2: 2", "/CompletedGameStatus: You Lost" })

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text;
 using ExitGames.Client.Photon.LoadBalancing;
 using PlayFab;
@@ -47,6 +48,7 @@ public class SignInTests : GameTest
 		Assert.Equal("LobbyScene", Application.loadedLevelName);
 		Assert.Equal(mine, OnlineCore.instance.UserID);
 		Assert.Equal(2, PlayFabServer.accounts.Count);
+		Assert.Equal(1, UnityHost.log.Count(l => l == "OnLoginSucess"));
 	}
 
 	[Fact]
@@ -77,6 +79,30 @@ public class SignInTests : GameTest
 		{
 			AuthenticationCore.OnStatusUpdate -= report;
 		}
+	}
+
+	[Fact]
+	public void AFailedDeviceLoginIsReportedAndLetsTheNextLoginRun()
+	{
+		PlayFabServer.Register("alice", "alice@example.com", "secret1");
+		Start("AndroidLoginScene");
+		int failed = 0;
+		OnlineCore.instance.authenticationCore.OnLoginSequenceFailed += () => failed++;
+		string device = SystemInfo.deviceUniqueIdentifier;
+		SystemInfo.deviceUniqueIdentifier = "";
+		try
+		{
+			Run("call AndroidLoginHook OnClickLoginWithAndroidDeviceId", "wait 2");
+		}
+		finally
+		{
+			SystemInfo.deviceUniqueIdentifier = device;
+		}
+		Assert.Equal(1, failed);
+		Assert.Equal("AndroidLoginScene", Application.loadedLevelName);
+
+		Run("call AuthenticationCore RunLoginWithPlayFab alice secret1", "wait 5");
+		Assert.Equal("LobbyScene", Application.loadedLevelName);
 	}
 
 	[Fact]
