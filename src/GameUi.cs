@@ -155,7 +155,7 @@ public class GameUi : MonoBehaviour
         
          // Each Show method sets both enabled and alpha on every panel, so a panel left faded or
          // disabled by an earlier screen cannot stay visible or hidden by mistake.
-         backgroundOverlay.color = new Color(backgroundOverlay.color.r, backgroundOverlay.color.g, backgroundOverlay.color.b, 130f);
+         backgroundOverlay.color = new Color(backgroundOverlay.color.r, backgroundOverlay.color.g, backgroundOverlay.color.b, 130f / 255f);
          categoryRandomizer.ShowIdleState();
          instructionLabel.text = "SHAKE DEVICE";
          categoryPanel.enabled = true;
@@ -198,7 +198,7 @@ public class GameUi : MonoBehaviour
 
      public void ShowGamePanel()
      {
-         backgroundOverlay.color = new Color(backgroundOverlay.color.r, backgroundOverlay.color.g, backgroundOverlay.color.b, 130f);
+         backgroundOverlay.color = new Color(backgroundOverlay.color.r, backgroundOverlay.color.g, backgroundOverlay.color.b, 130f / 255f);
          categoryPanel.enabled = false;
          categoryPromptPanel.enabled = false;
          gamePanel.enabled = true;
@@ -276,7 +276,7 @@ public class GameUi : MonoBehaviour
      public void ShowResultsPanel(GameMode gameMode, int yourScore, int theirScore, int yourTime, int theirTime, bool isValidGame)
      {
          challengeBg.SetActive(false);
-         backgroundOverlay.color = new Color(backgroundOverlay.color.r, backgroundOverlay.color.g, backgroundOverlay.color.b, 130f);
+         backgroundOverlay.color = new Color(backgroundOverlay.color.r, backgroundOverlay.color.g, backgroundOverlay.color.b, 130f / 255f);
 
          categoryRandomizer.Hide();
          this.yourScore.text = yourScore.ToString();

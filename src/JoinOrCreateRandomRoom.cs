@@ -24,6 +24,7 @@ public class JoinOrCreateRandomRoom : MatchmakingCondition {
 
 	int currentJoinRoomAttempts;
 	bool isRandomWait;
+	bool isTimedOut;
 
 
 	public override void Execute()
@@ -134,8 +135,10 @@ public class JoinOrCreateRandomRoom : MatchmakingCondition {
 	void OnCreateRoomFailed() //error callback
 	{
 		
-		// Any error reported through OnOpError starts a new create, not only a failed create.
-		CreateRoom();
+		// Any error reported through OnOpError starts a new create, not only a failed create,
+		// until the timeout.
+		if (!isTimedOut)
+			CreateRoom();
 	}
 	
 	void OnJoinRoomSuccess()
@@ -162,6 +165,7 @@ public class JoinOrCreateRandomRoom : MatchmakingCondition {
 	void OnTimedOut()
 	{
 		RequestTimeout.OnRequestTimedOut -= OnTimedOut;
+		isTimedOut = true;
 		
 		//show popup
 		

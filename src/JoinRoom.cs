@@ -7,6 +7,8 @@ using ExitGames.Client.Photon.LoadBalancing;
 /// </summary>
 public class JoinRoom : MatchmakingCondition {
 
+	bool isTimedOut;
+
 	public override bool IsComplete { get {return OnlineCore.instance.multiplayer.photonClient.State == ClientState.Joined;}}
 
 	public override string LoadingText {
@@ -60,7 +62,8 @@ public class JoinRoom : MatchmakingCondition {
 	{
 		UnityEngine.Debug.Log("Join-Room-Failed");
 		// The retry runs at once with no attempt limit. Only the timeout ends the loop.
-		JoinRoomFast();
+		if (!isTimedOut)
+			JoinRoomFast();
 	}
 	
 	void OnJoinRoomSuccess()
@@ -79,6 +82,7 @@ public class JoinRoom : MatchmakingCondition {
 	void OnTimedOut()
 	{
 		RequestTimeout.OnRequestTimedOut -= OnTimedOut;
+		isTimedOut = true;
 
 		//show popup
 

@@ -15,6 +15,7 @@ public class LoadBattleData : MatchmakingCondition {
 	public DateTime time;
 	
 	private bool isLoaded;
+	private bool isTimedOut;
 	
 	public override bool IsComplete { get {return isLoaded;}}
 	
@@ -123,9 +124,9 @@ public class LoadBattleData : MatchmakingCondition {
 		// This is written before ReadTimestamp is given the same key.
 		UnityEngine.PlayerPrefs.SetString("gameTimer", "0");
 		
-		// This is the start time minus now, so it is negative. Example: timeRemaining 60000 ms and
-		// a 500 ms request give -500, so the end is now plus 60500 ms.
-		var timespan = time - System.DateTime.Now;
+		// This is now minus the time the request was sent. Example: timeRemaining 60000 ms and a
+		// 500 ms request give 500, so the end is now plus 59500 ms.
+		var timespan = System.DateTime.Now - time;
 
 		GameLogic.gameTimerEndTimestamp = GameLogic.ReadTimestamp("gameTimer", System.DateTime.Now.AddMilliseconds (response.timeRemaining - timespan.TotalMilliseconds));
 		
@@ -134,7 +135,10 @@ public class LoadBattleData : MatchmakingCondition {
 	
 	void OnLoadBattleDataFailed(PlayFabError error)
 	{
-		// Retries at once with no limit and restamps the time. The timeout is not restarted here.
+		// Retries at once with no limit, until the timeout, and restamps the time. The timeout is
+		// not restarted here.
+		if (isTimedOut)
+			return;
 		object parameter = new CloudScriptParameter<string>(OnlineCore.instance.matchmakerCore.battleIdCached);
 		
 		OnlineCore.instance.backend.RunCloudScript("fetchBattleData",
@@ -148,6 +152,7 @@ public class LoadBattleData : MatchmakingCondition {
 	void OnLoadBattleDataTimedOut()
 	{
 		RequestTimeout.OnRequestTimedOut -= OnLoadBattleDataTimedOut;
+		isTimedOut = true;
 		
 		OnlineCore.instance.popupCore.ShowLoginFailedPopup(
 			"No Internet Connection. Verify data connection and try again.", 

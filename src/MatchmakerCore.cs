@@ -197,7 +197,7 @@ public class MatchmakerCore : OnlineCoreElement
             float waitingTime = 0;
             // A friend challenge waits here with no time limit; only a random challenge adds a bot
             // once "waitingtime_challenge_bot" seconds have passed.
-            while (OnlineCore.instance.networkingCore.SyncPlayerCount != 2)
+            while (OnlineCore.instance.networkingCore.SyncPlayerCount < 2)
             {
                 yield return null;
                 if (!isFriendChallenge)
@@ -267,6 +267,9 @@ public class MatchmakerCore : OnlineCoreElement
         // The match reads the game id, the battle data and its timer, built here from the room, as the loading scenes leave them.
         battleIdCached = OnlineCore.instance.multiplayer.photonClient.CurrentRoom.Name;
         OnlineCore.instance.currentBattleData = OnlineCore.instance.networkingCore.GetBattleDataFromRoom();
+        // A room that filled past two players has shown the return-to-lobby popup instead.
+        if (OnlineCore.instance.currentBattleData == null)
+            yield break;
         GameLogic.gameTimerEndTimestamp = System.DateTime.Now.AddMilliseconds(OnlineCore.instance.currentBattleData.timeRemaining);
 
         // The game scene loads only after the room is full and the round data is present;
@@ -287,8 +290,8 @@ public class MatchmakerCore : OnlineCoreElement
 		OpponentType opponentType = (OpponentType)param.GetType().GetProperty("ot").GetValue(param, null);
         PlayerData opponent = (PlayerData)param.GetType().GetProperty("op").GetValue(param, null);
 
-        // A null opponent means a random one is fetched; the result can still be null, since the
-        // callback only logs that case.
+        // A null opponent means a random one is fetched; when none comes back, the callback shows
+        // the return-to-lobby popup and the sequence goes no further.
         if (opponent == null)
         {
 		    FetchRandomOpponent();
@@ -355,11 +358,11 @@ public class MatchmakerCore : OnlineCoreElement
 			yield return null;
 		}
 
-        // A room with one player at most is reported as expired, but the sequence keeps going and
-        // then waits for the round data.
+        // A room with one player at most is reported as expired, and the sequence ends there.
         if (OnlineCore.instance.multiplayer.photonClient.CurrentRoom.PlayerCount <= 1)
         {
             OnJoinGameFail();
+            yield break;
         }
 		
         //wait while the room is being filled with round data
@@ -578,6 +581,8 @@ public class MatchmakerCore : OnlineCoreElement
         if (selectedOpponent == null)
         {
             Debug.Log("No opponent found!");
+            OnlineCore.instance.popupCore.ShowReturnToLobbyPopup();
+            return;
         }
         isFlagFindOpponent = true;
 	}	

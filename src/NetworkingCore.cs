@@ -210,10 +210,9 @@ public class NetworkingCore : OnlineCoreElement {
     #region Initialization
 
     /// <summary>
-    /// Subscribes in Awake but unsubscribes in OnDisable, so after a disable and re-enable the
-    /// handlers stay detached until the object is created again.
+    /// Subscribes in OnEnable and unsubscribes in OnDisable, so a re-enabled core hears the room again.
     /// </summary>
-    void Awake()
+    void OnEnable()
     {
         PhotonClient.OnCustomEvent += OnCustomEvent;
         PhotonClient.OnPropertiesChangeEvent += OnPropertiesChangeEvent;
@@ -418,7 +417,7 @@ public class NetworkingCore : OnlineCoreElement {
             content["id"] = id;
             content["dt"] = JsonWriter.Serialize(move);
         
-             ProcessMove(move, playerId, botMove);
+             ProcessMove(move, id, botMove);
     }
     
     /// <summary>
@@ -509,8 +508,7 @@ public class NetworkingCore : OnlineCoreElement {
     }
 
     /// <summary>
-    /// Adds the bot only when its id is not already present, using the next list position as its
-    /// slot.
+    /// Adds the bot only when its id is not already present, in the next free slot.
     /// </summary>
     public void AddBot(PlayerData data)
     {
@@ -518,7 +516,7 @@ public class NetworkingCore : OnlineCoreElement {
         int idx = SyncPlayerIndex(data.playerId);
         if(idx == -1)
         {
-            idx = players.Count;
+            idx = SyncPlayerCount;
             Hashtable h = appendPlayerToHashtable(new Hashtable(), idx, data);
             OnlineCore.instance.multiplayer.photonClient.OpSetCustomPropertiesOfRoom(h);
         }

@@ -38,11 +38,11 @@ public class PreLoadingGameLogic : MonoBehaviour
 	private void OnClickAndroidBack()
 	{
 		// An open popup takes the back press as its first button, except the loading popup, which
-		// must not be dismissed. With no popup open, back leaves the match and returns to the main
-		// menu.
+		// must not be dismissed and ignores it. With no popup open, back leaves the match and
+		// returns to the main menu.
 		if (ElnovexSingleton<GoodPopupManager>.instance.HasPopupActive && !ElnovexSingleton<GoodPopupManager>.instance.HasLoadingPopupActive)
 			ElnovexSingleton<GoodPopupManager>.instance.ButtonPressed(0);
-		else
+		else if (!ElnovexSingleton<GoodPopupManager>.instance.HasLoadingPopupActive)
 		{
 			OnlineCore.instance.multiplayer.AbandonGame();
 			RequestTimeout.Instance.Stop();

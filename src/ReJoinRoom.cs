@@ -102,11 +102,14 @@ public class ReJoinRoom : MatchmakingCondition {
     }
 
     /// <summary>
-    /// Every Photon operation error sends the join-or-create request again with the same room name,
-    /// and the timeout stays armed.
+    /// A Photon operation error sends the join-or-create request again with the same room name,
+    /// joinRoomAttempts times at most and attemptDelay apart, and the timeout stays armed.
     /// </summary>
     void OnCreateRoomFailed() {
-        JoinOrCreateRoom();
+        if (currentJoinRoomAttempts < joinRoomAttempts) {
+            currentJoinRoomAttempts++;
+            Invoke("JoinOrCreateRoom", attemptDelay);
+        }
     }
 
     /// <summary>

@@ -113,9 +113,9 @@ public class RegisterPlayer : MatchmakingCondition {
         // SyncPlayerIndex gives -1 when the user is not listed yet. Only then is an entry
         // appended, so a repeat call adds no duplicate.
         if(count == -1) {
-            // The new entry takes the next free index. With one player already synced, the key
+            // The new entry takes the next free slot. With one player already synced, the key
             // becomes "pd1".
-            count = players.Count;
+            count = OnlineCore.instance.networkingCore.SyncPlayerCount;
             Hashtable addPlayerHash = appendPlayerToHashtable(new Hashtable(),count, OnlineCore.instance.userPlayerData);
             OnlineCore.instance.multiplayer.photonClient.OpSetCustomPropertiesOfRoom(addPlayerHash);
         }

@@ -147,6 +147,22 @@ public class MatchSetupTests : GameTest
 	}
 
 	[Fact]
+	public void ChallengeSequenceThatTwoJoinAtOnceReturnsToTheLobby()
+	{
+		SignIn();
+		Run("call MatchmakerCore RunNewChallengeGame", "wait 1");
+		LoadBalancingClient b = Bob();
+		b.OpJoinRoom(PhotonServer.rooms.Single().Name);
+		b.Service();
+		Write(b, 1);
+		b.OpSetCustomPropertiesOfRoom(new Hashtable { { "pd2", JsonWriter.Serialize(new PlayerData { playerId = "carol" }) } });
+		Run("wait 3");
+		Assert.Contains("Returning to the lobby.", Program.Show());
+		Ok();
+		Assert.Equal("LobbyScene", Application.loadedLevelName);
+	}
+
+	[Fact]
 	public void FriendChallengeHidesTheRoomInvitesAndWaitsForTheFriend()
 	{
 		SignIn();
@@ -219,9 +235,40 @@ public class MatchSetupTests : GameTest
 		Assert.Contains("Joining Game", Program.Show());
 		Assert.Empty(PhotonServer.rooms);
 		Assert.Contains("No Internet Connection.", Program.Show());
+		int tries = UnityHost.log.Count(l => l == "Join-Room-Failed");
+		Run("wait 1");
+		Assert.Equal(tries, UnityHost.log.Count(l => l == "Join-Room-Failed"));
 		Ok();
 		Assert.Equal("LobbyScene", Application.loadedLevelName);
 		Assert.DoesNotContain("popup", Program.Show());
+
+		// A player the backend never registers times out too, and is not sent again behind the popup.
+		b = BobsRoom(false);
+		PlayFabClientAPI.SessionPlayerId = null;
+		Invited(b.CurrentRoom.Name);
+		Run("wait 28");
+		Assert.Contains("No Internet Connection.", Program.Show());
+		tries = UnityHost.log.Count(l => l.StartsWith("PlayFab error"));
+		Run("wait 1");
+		Assert.Equal(tries, UnityHost.log.Count(l => l.StartsWith("PlayFab error")));
+		PlayFabClientAPI.SessionPlayerId = alice;
+		Ok();
+
+		// So is a battle the backend never sends.
+		b = BobsRoom(false);
+		OnlineCore.instance.matchmakerCore.selectedGameId = OnlineCore.instance.matchmakerCore.battleIdCached = b.CurrentRoom.Name;
+		OnlineCore.instance.currentBattleData = null;
+		Run("load LoadingScene(JoinInvite)");
+		for (int i = 0; i < 100 && !Program.Show().Contains("Loading Game Data"); i++)
+			UnityHost.Frame();
+		PlayFabClientAPI.SessionPlayerId = null;
+		Run("wait 31");
+		Assert.Contains("No Internet Connection.", Program.Show());
+		tries = UnityHost.log.Count(l => l.StartsWith("PlayFab error"));
+		Run("wait 1");
+		Assert.Equal(tries, UnityHost.log.Count(l => l.StartsWith("PlayFab error")));
+		PlayFabClientAPI.SessionPlayerId = alice;
+		Ok();
 
 		b = BobsRoom(false);
 		Invited(b.CurrentRoom.Name);

@@ -118,6 +118,8 @@ public class MatchTests : GameTest
 		Assert.Contains("yourScoreLabel: 0", screen);
 		Assert.Contains("coinsLabel: 100", screen);
 		Assert.Contains("chosenCategoryLabel: ", Await("categoryPromptPanel/chosenCategoryLabel"));
+		SpriteRenderer overlay = (SpriteRenderer)typeof(GameUi).GetField("backgroundOverlay", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Object.FindObjectOfType<GameUi>());
+		Assert.Equal(130f / 255f, overlay.color.a);
 		HashSet<float> places = new HashSet<float>();
 		for (int turn = 1; turn <= 5; turn++)
 		{

@@ -162,6 +162,11 @@ public class SignInTests : GameTest
 		// The steps left behind armed the request timeout; it must not fire in the lobby.
 		Run("wait 35");
 		Assert.DoesNotContain("popup", Program.Show());
+		// Back is ignored while the loading popup shows.
+		Run("call LobbyHook OnClickChallenge", "call LobbyHook OnClickRandom", "wait 0.5");
+		Elnovex.GoodPopupManager.instance.ShowLoadingPopup(string.Empty);
+		Run("key Escape", "wait 1");
+		Assert.Equal("LoadingScene(Challenge_Random)", Application.loadedLevelName);
 	}
 
 	[Fact]
