@@ -46,6 +46,17 @@ public abstract class GameTest
 			Assert.True(Program.Run(command));
 	}
 
+	/// <summary>
+	/// The timeout popup is up and no more lines starting so are logged behind it: the retries stopped.
+	/// </summary>
+	protected static void TimedOutWithNoMoreTries(string line)
+	{
+		Assert.Contains("No Internet Connection.", Program.Show());
+		int tries = UnityHost.log.Count(l => l.StartsWith(line));
+		Run("wait 1");
+		Assert.Equal(tries, UnityHost.log.Count(l => l.StartsWith(line)));
+	}
+
 	protected static bool Logged(string text)
 	{
 		return UnityHost.log.Any(l => l.Contains(text));

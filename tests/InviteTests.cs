@@ -97,10 +97,7 @@ public class InviteTests : GameTest
 		Invite("g2");
 		PlayFabClientAPI.SessionPlayerId = null;
 		Run("call GoodPopupManager ButtonPressed 1", "wait 31");
-		Assert.Contains("No Internet Connection.", Program.Show());
-		int tries = UnityHost.log.Count(l => l.StartsWith("PlayFab error"));
-		Run("wait 1");
-		Assert.Equal(tries, UnityHost.log.Count(l => l.StartsWith("PlayFab error")));
+		TimedOutWithNoMoreTries("PlayFab error");
 	}
 
 	[Fact]

@@ -234,10 +234,7 @@ public class MatchSetupTests : GameTest
 		Run("wait 28");
 		Assert.Contains("Joining Game", Program.Show());
 		Assert.Empty(PhotonServer.rooms);
-		Assert.Contains("No Internet Connection.", Program.Show());
-		int tries = UnityHost.log.Count(l => l == "Join-Room-Failed");
-		Run("wait 1");
-		Assert.Equal(tries, UnityHost.log.Count(l => l == "Join-Room-Failed"));
+		TimedOutWithNoMoreTries("Join-Room-Failed");
 		Ok();
 		Assert.Equal("LobbyScene", Application.loadedLevelName);
 		Assert.DoesNotContain("popup", Program.Show());
@@ -247,10 +244,7 @@ public class MatchSetupTests : GameTest
 		PlayFabClientAPI.SessionPlayerId = null;
 		Invited(b.CurrentRoom.Name);
 		Run("wait 28");
-		Assert.Contains("No Internet Connection.", Program.Show());
-		tries = UnityHost.log.Count(l => l.StartsWith("PlayFab error"));
-		Run("wait 1");
-		Assert.Equal(tries, UnityHost.log.Count(l => l.StartsWith("PlayFab error")));
+		TimedOutWithNoMoreTries("PlayFab error");
 		PlayFabClientAPI.SessionPlayerId = alice;
 		Ok();
 
@@ -263,10 +257,7 @@ public class MatchSetupTests : GameTest
 			UnityHost.Frame();
 		PlayFabClientAPI.SessionPlayerId = null;
 		Run("wait 31");
-		Assert.Contains("No Internet Connection.", Program.Show());
-		tries = UnityHost.log.Count(l => l.StartsWith("PlayFab error"));
-		Run("wait 1");
-		Assert.Equal(tries, UnityHost.log.Count(l => l.StartsWith("PlayFab error")));
+		TimedOutWithNoMoreTries("PlayFab error");
 		PlayFabClientAPI.SessionPlayerId = alice;
 		Ok();
 
