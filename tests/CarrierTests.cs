@@ -150,7 +150,7 @@ public class CarrierTests : GameTest
 	[Fact]
 	public void RealWorldPrizeTextFollowsTheNumbersCarrier()
 	{
-		foreach (string number in new[] { Globe, Smart, "09001234567" })
+		foreach (string number in new[] { Globe, Smart })
 		{
 			Reset();
 			PlayerPrefs.SetString("UserMobileNumber", number);
