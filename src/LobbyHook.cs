@@ -212,8 +212,7 @@ public class LobbyHook : MultiplayerHook
         // The game is started only when a friend matched friendId; a null is logged.
         if (selected != null)
             OnClickNewGame();
-
-        if (selected == null)
+        else
         {
             Debug.Log("selected friend data is null");
         }

@@ -512,7 +512,6 @@ public class NetworkingCore : OnlineCoreElement {
     /// </summary>
     public void AddBot(PlayerData data)
     {
-        List<PlayerData> players = SyncPlayers;
         int idx = SyncPlayerIndex(data.playerId);
         if(idx == -1)
         {

@@ -107,7 +107,6 @@ public class RegisterPlayer : MatchmakingCondition {
     }
 
     void AddPlayerPhoton() {
-        List<PlayerData> players = OnlineCore.instance.networkingCore.SyncPlayers;
         int count = OnlineCore.instance.networkingCore.SyncPlayerIndex(OnlineCore.instance.UserID);
 
         // SyncPlayerIndex gives -1 when the user is not listed yet. Only then is an entry
