@@ -47,11 +47,11 @@ public class CreateRoom : MatchmakingCondition
 	void CreateARoom ()
 	{
 		loadingText = "Creating Game";
-		var optsatrib = new ExitGames.Client.Photon.Hashtable ();
-		optsatrib.Add ("gm", 2);
+		var properties = new ExitGames.Client.Photon.Hashtable ();
+		properties.Add ("gm", 2);
 		// The same "gm" key set on the room is listed as a lobby property.
 		string[] lobbyProperties = { "gm"};
-		OnlineCore.instance.multiplayer.CreateRoom (null, 2, false, optsatrib, lobbyProperties);
+		OnlineCore.instance.multiplayer.CreateRoom (null, 2, false, properties, lobbyProperties);
 	}
 
 	public override void OnComplete ()

@@ -55,14 +55,14 @@ public class CreatingGame : MatchmakingCondition
 	{
 		// Matches the "gm" value of 2 set on the room in CreateRoom.
 		var gameMode = 2;
-		var gameData = 0;
-		var module = new og<string, int, int, string> (
+		var opponentType = 0;
+		var parameters = new CreateGameParameters<string, int, int, string> (
 			             OnlineCore.instance.matchmakerCore.battleIdCached,
 			             gameMode,
-			             gameData,
+			             opponentType,
 			             JsonWriter.Serialize (questions));
 		
-		OnlineCore.instance.backend.RunCloudScript ("createGame", OnCreateGameDBSuccess, OnCreateGameDBFailed, module);
+		OnlineCore.instance.backend.RunCloudScript ("createGame", OnCreateGameDBSuccess, OnCreateGameDBFailed, parameters);
 	}
 
 	/// <summary>
