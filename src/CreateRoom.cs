@@ -48,7 +48,7 @@ public class CreateRoom : MatchmakingCondition
 	{
 		loadingText = "Creating Game";
 		var properties = new ExitGames.Client.Photon.Hashtable ();
-		properties.Add ("gm", 2);
+		properties.Add ("gm", (int)GameMode.Challenge);
 		// The same "gm" key set on the room is listed as a lobby property.
 		string[] lobbyProperties = { "gm"};
 		OnlineCore.instance.multiplayer.CreateRoom (null, 2, false, properties, lobbyProperties);

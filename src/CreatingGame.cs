@@ -53,8 +53,8 @@ public class CreatingGame : MatchmakingCondition
 
 	protected void CreateGame ()
 	{
-		// Matches the "gm" value of 2 set on the room in CreateRoom.
-		var gameMode = 2;
+		// Matches the "gm" value set on the room in CreateRoom.
+		var gameMode = (int)GameMode.Challenge;
 		var opponentType = 0;
 		var parameters = new CreateGameParameters<string, int, int, string> (
 			             OnlineCore.instance.matchmakerCore.battleIdCached,

@@ -53,7 +53,7 @@ public class JoinOrCreateRandomRoom : MatchmakingCondition {
 		ExitGames.Client.Photon.Hashtable filter  = new ExitGames.Client.Photon.Hashtable();
 		// This must match the "gm" value that CreateRoom sets, or random joins will not find rooms
 		// made by this step.
-		filter.Add("gm", 2);
+		filter.Add("gm", (int)GameMode.Challenge);
 
 		OnlineCore.instance.multiplayer.JoinRandomRoom(filter, 2); 
 
@@ -64,7 +64,7 @@ public class JoinOrCreateRandomRoom : MatchmakingCondition {
 		loadingText = "No Active Games Found , Creating Game";
 
 		var properties = new ExitGames.Client.Photon.Hashtable();
-		properties.Add("gm", 2);
+		properties.Add("gm", (int)GameMode.Challenge);
 		
 		// A random-join filter can only match properties listed for the lobby, so "gm" has to be
 		// listed here.

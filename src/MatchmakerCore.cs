@@ -433,11 +433,11 @@ public class MatchmakerCore : OnlineCoreElement
 	{
         Debug.Log("CreateChallengeRoom");
 		Hashtable ht = new Hashtable();
-		ht.Add("gm", 2);
+		ht.Add("gm", (int)GameMode.Challenge);
 
         string[] keysForLobby = new string[] { "gm" };
 
-        // Setting "gm" 2 and listing it as a lobby key lets JoinRandomRoom in JoinChallengeRoom
+        // Setting the challenge "gm" and listing it as a lobby key lets JoinRandomRoom in JoinChallengeRoom
         // match on it; a friend room is passed isVisible false to keep it out of random matching.
         OnlineCore.instance.multiplayer.CreateRoom(null, 5, isVisible, ht, keysForLobby);
     }
@@ -446,7 +446,7 @@ public class MatchmakerCore : OnlineCoreElement
 	{
         Debug.Log("JoinChallengeRoom");
 		Hashtable ht = new Hashtable();
-		ht.Add("gm", 2);
+		ht.Add("gm", (int)GameMode.Challenge);
 
 		OnlineCore.instance.multiplayer.JoinRandomRoom(ht, 5);
 	}
@@ -511,7 +511,7 @@ public class MatchmakerCore : OnlineCoreElement
 	public void CreateGameChallenge(string _gameId, string _questions)
 	{
         Debug.Log("CreateGameChallenge");
-		int gm = 2;
+		int gm = (int)GameMode.Challenge;
 		int ot = 0;
 				
 		object param = new { _gameId = _gameId, _gm = gm, _ot = ot, _questions = _questions };				
