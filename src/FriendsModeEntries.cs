@@ -70,7 +70,6 @@ public class FriendsModeEntries : MonoBehaviour
 		displayName = data.DisplayName;
 		playerId = data.playerId;
 
-		var playerRank = data.leaderboardPosition + 1;
     
         Texture tex = SocialCore.instance.picturemanage.FetchPictureWithPlayerID(data.playerId);
 

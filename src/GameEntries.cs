@@ -72,8 +72,8 @@ public class GameEntries : MonoBehaviour
 			RoundLabel.text = data.StatusString;
             TheirRoundLabel.text = data.StatusString;
 
-            LeftHoursLabel.text = data.StatusTime.ToString();
-            TheirLeftHoursLabel.text = data.StatusTime.ToString();
+            LeftHoursLabel.text = data.StatusTime;
+            TheirLeftHoursLabel.text = data.StatusTime;
 
 		}
 
@@ -81,12 +81,10 @@ public class GameEntries : MonoBehaviour
 		{
 
 			// The same picture goes to both the running-match and their-turn image slots.
-			Texture tex = SocialCore.instance.picturemanage.FetchPictureWithPlayerID(data.OpponentData.playerId);
-			TheirPlayerImage.mainTexture = tex;
+			TheirPlayerImage.mainTexture = SocialCore.instance.picturemanage.FetchPictureWithPlayerID(data.OpponentData.playerId);
 
 		   
-			Texture tex2 = SocialCore.instance.picturemanage.FetchPictureWithPlayerID(data.OpponentData.playerId);
-			PlayerImage.mainTexture = tex2;
+			PlayerImage.mainTexture = SocialCore.instance.picturemanage.FetchPictureWithPlayerID(data.OpponentData.playerId);
 		}
     }
 

@@ -351,13 +351,13 @@ public class GameUi : MonoBehaviour
         {
             // Counts down only. If newValue is not below prevValue, the loop never runs and the
             // label keeps its current text.
-            while (((int)Mathf.FloorToInt(coins)) > ((int)endingValue))
+            while (Mathf.FloorToInt(coins) > ((int)endingValue))
             {
                 // Eases toward the target by a frame-rate-scaled fraction (deltaTime * 4). The
                 // loop ends once the floored value reaches the target. For example, going from 100
                 // to 90 shows 97, 95 and so on until it reaches 90.
                 coins = Mathf.Lerp(coins, endingValue, UnityEngine.Time.deltaTime * 4);
-               coinsLabel.text = ((int)Mathf.FloorToInt(coins)).ToString();
+               coinsLabel.text = Mathf.FloorToInt(coins).ToString();
                 yield return null;
                 Debug.Log("update-coins");
             }

@@ -569,11 +569,10 @@ public class NetworkingCore : OnlineCoreElement {
         string botMoveJson = JsonWriter.Serialize(botMove);
 
         string battleId = OnlineCore.instance.matchmakerCore.battleIdCached;
-        string px_id = playerId;
 
         var humanPlayerData = new {
             _battleId = battleId,
-            _playerId = px_id,
+            _playerId = playerId,
             _playerMove = moveJson,
             _aiMove = botMoveJson
         };

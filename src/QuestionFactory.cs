@@ -97,7 +97,6 @@ public class QuestionFactory : MonoBehaviour
 
         // Each item's value is its type number as a string, parsed back to an int here: 0 normal,
         // 1 ninja, 2 shuffle.
-        int type = Int32.Parse(Randomizator3000.PickOne(lista));
-        return (int)type;
+        return Int32.Parse(Randomizator3000.PickOne(lista));
     }
 }

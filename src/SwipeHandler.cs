@@ -31,8 +31,7 @@ public class SwipeHandler : MonoBehaviour {
 	private void On_Swipe(Gesture gesture){
 		soundPlayer.SFXNinjaSlashSound();
 		// Places the trail 5 units in front of the camera at the touch point.
-		Vector3 ballistaWorldPosition = gesture.GetTouchToWorldPoint(5);
-		trail.transform.position = ballistaWorldPosition;
+		trail.transform.position = gesture.GetTouchToWorldPoint(5);
 		Debug.Log("TouchToWorldPoint" + gesture.GetTouchToWorldPoint(0));
 		Debug.Log("deltaPosition" + gesture.deltaPosition);
 		Debug.Log("position" + gesture.position);

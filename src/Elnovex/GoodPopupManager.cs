@@ -82,7 +82,6 @@ namespace Elnovex{
       	if(currentPopup != null) return;
 
     	GoodPopupWindow window = PreparePopup("error-popup", text, buttonCallbackMethod);
-		var buttonComponents = window.Buttons;
 		AddButton(window.Buttons[0], 0, button1Text);
 		
 		ShowPopup();
@@ -94,7 +93,6 @@ namespace Elnovex{
         if (currentPopup != null) return;
 
         GoodPopupWindow window = PreparePopup("reward-popup", text, buttonCallbackMethod);
-        var buttonComponents = window.Buttons;
         AddButton(window.Buttons[0], 0, button1Text);
 
         ShowPopup();
@@ -110,7 +108,6 @@ namespace Elnovex{
     	// Passing a string action makes PreparePopup store it as the input callback and clear the
     	// button callback.
     	GoodPopupWindow window = PreparePopup("input-popup", text, inputCallbackMethod);
-		var buttonComponents = window.Buttons;
 		AddButton(window.Buttons[0], 0, button1Text);
 
 		// Assumes the input-popup prefab carries a GoodPopupInput; any other window type gives
@@ -130,7 +127,6 @@ namespace Elnovex{
 
       	GoodPopupWindow window = PreparePopup("confirmation-popup", text, buttonCallbackMethod);
 		window.TitleText = title;
-		var buttonComponents = window.Buttons;
 		AddButton(window.Buttons[0], 0, button1Text);
 		// The confirmation prefab needs at least two buttons; index 1 is reported for the second.
 		AddButton(window.Buttons[1], 1, button2Text);

@@ -51,7 +51,7 @@ namespace Elnovex
 
 		public void ShowPopup (string text)
 		{
-			ShowPopup (text, (UnityAction<int>)null);
+			ShowPopup (text, null);
 		}
 
 		public void ShowPopup (string text, UnityAction<int> callbackMethod)
