@@ -107,9 +107,9 @@ public class AchvComponent : MonoBehaviour
 			}
 			else {
 				// Ratio of current to goal, for example 3 of 4 gives 0.75.
-				float rem = myAchievement.Progress.x / myAchievement.Progress.y;
+				float ratio = myAchievement.Progress.x / myAchievement.Progress.y;
 				// The cast truncates toward zero, so 2 of 3 shows 66, not 67.
-				int result = (int)(rem *100);
+				int result = (int)(ratio *100);
 				percentageLabel.text = result + "% Completed"; 
 			}			
 		}	

@@ -638,10 +638,10 @@ public class GameUi : MonoBehaviour
 
         float minutes = temp / 60;
         float seconds = temp % 60;
-        float secondsRemaining = givenMilliseconds % 1000;
+        float millisecondsRemaining = givenMilliseconds % 1000;
 
         string minString = String.Format("{0:00}:{1:00}", minutes, seconds);
-        string milliSecString = secondsRemaining.ToString() + "0";
+        string milliSecString = millisecondsRemaining.ToString() + "0";
 
         if (milliSecString.Length > 2)
             milliSecString = milliSecString.Substring(0, 2);

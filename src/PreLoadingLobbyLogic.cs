@@ -200,11 +200,11 @@ public class PreLoadingLobbyLogic : MonoBehaviour
 	public void RunAndroidDevicePushNotificationRegistration()
 	{
 		Debug.Log("RunAndroidDevicePushNotificationRegistration");
-		string accessToken = PlayFabGoogleCloudMessaging.getRegistrationId();
+		string registrationId = PlayFabGoogleCloudMessaging.getRegistrationId();
 		
 		OnlineCore.instance.backend.RunAndroidDevicePushNotificationRegistration
 		(
-			accessToken, OnAndroidDevicePushNotificationRegistrationSuccess, OnAndroidDevicePushNotificationRegistrationFailed
+			registrationId, OnAndroidDevicePushNotificationRegistrationSuccess, OnAndroidDevicePushNotificationRegistrationFailed
 		);
 	}
 

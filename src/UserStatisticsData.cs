@@ -114,10 +114,10 @@ public class UserStatisticsData : DataObj
 		return 0;
     }
 
-	protected internal int GetLevel (int questionsAnswered)
+	protected internal int GetLevel (int correctAnswers)
 	{
 		// Integer division gives one level per five correct answers, e.g. 23 correct is level 4
 		// and 0 to 4 is level 0.
-		return questionsAnswered / 5;
+		return correctAnswers / 5;
 	}
 }
