@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Challenge invites by push (JOBS 12): alice plays on this device; bob and carol act through the stand-ins.
+/// Challenge invites by push: alice plays on this device; bob and carol act through the stand-ins.
 /// </summary>
 public class InviteTests : GameTest
 {

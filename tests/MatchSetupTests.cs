@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 6-8: classic and challenge match setup, rejoin and invited join. Bob is seated through the stand-ins.
+/// Classic and challenge match setup, rejoin and invited join. Bob is seated through the stand-ins.
 /// </summary>
 public class MatchSetupTests : GameTest
 {

@@ -271,7 +271,7 @@ public class MatchTests : GameTest
 		Answer(Logic.answerIndex);
 		Await("currentQuestionNum: 2/3");
 		GameLogic.gameTimerEndTimestamp = DateTime.Now;
-		string screen = Await("resultsPanel/reward: " + PlayFabServer.titleData["coinreward_challenge_win"]);
+		Await("resultsPanel/reward: " + PlayFabServer.titleData["coinreward_challenge_win"]);
 		Assert.Equal(1, PlayFabServer.battles["duel"].moves.Values.Sum());
 	}
 

@@ -15,7 +15,7 @@ public static class NGUITools
 
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
-		GameObject go = (GameObject)Object.Instantiate(prefab);
+		GameObject go = Object.Instantiate(prefab);
 		go.name = prefab.name;
 		go.transform.SetParent(parent.transform, false);
 		go.transform.localPosition = Vector3.zero;

@@ -69,7 +69,7 @@ namespace PathologicalGames
 			{
 				int n = 1;
 				foreach (Transform s in sources.Values) if (s == prefab) n++;
-				inst = ((GameObject)Instantiate(prefab.gameObject)).transform;
+				inst = Instantiate(prefab.gameObject).transform;
 				inst.name = prefab.name + n.ToString("000");
 				inst.SetParent(transform, false);
 				sources[inst] = prefab;
