@@ -70,7 +70,6 @@ public class FriendsModeEntries : MonoBehaviour
 		displayName = data.DisplayName;
 		playerId = data.playerId;
 
-    
         Texture tex = SocialCore.instance.picturemanage.FetchPictureWithPlayerID(data.playerId);
 
         FBFriendsImage.mainTexture = tex;
