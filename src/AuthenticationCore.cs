@@ -412,7 +412,6 @@ public class AuthenticationCore : OnlineCoreElement
             isNewlyCreatedAccount = true;
         }
         isFlagLogin = isAuthenticated = true;
-        // OnLoginSequenceSucess is raised once, when CoRunLoginWithFacebook finishes.
     }
 
     void OnLoginFailed(PlayFabError error)
